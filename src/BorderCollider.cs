@@ -1,0 +1,64 @@
+using UnityEngine;
+
+[RequireComponent(typeof(SpriteRenderer))]
+public class BorderCollider : MonoBehaviour
+{
+    //references to the 4 colliders
+    private EdgeCollider2D vUp;
+    private EdgeCollider2D vDown;
+    private EdgeCollider2D vLeft;
+    private EdgeCollider2D vRight;
+
+    /// <summary>
+    /// Also runs from the component's context menu in the editor, so it can be baked without
+    /// entering play mode.
+    /// </summary>
+    [ContextMenu("Generate")]
+    public void Generate()
+    {
+        // Removes every Collider2D on this object, not only earlier edges, so running Generate
+        // again replaces the four edges instead of stacking them.
+        while (transform.GetComponents<Collider2D>().Length > 0)//clean ourselves if we alrready colliders
+        {
+            DestroyImmediate(transform.GetComponent<Collider2D>());
+        }
+
+        SpriteRenderer rend = GetComponent<SpriteRenderer>();
+
+        // Points come from rend.bounds, the sprite's axis-aligned world-space box; each edge is a
+        // two-point segment along one side.
+        vUp = gameObject.AddComponent<EdgeCollider2D>(); //createe each collider with preset
+        Vector2[] vUpArray = new Vector2[2];
+        vUpArray[0] = new Vector2(rend.bounds.min.x, rend.bounds.max.y);
+        vUpArray[1] = new Vector2(rend.bounds.max.x, rend.bounds.max.y);
+        vUp.points = vUpArray;
+
+        vDown = gameObject.AddComponent<EdgeCollider2D>();//createe each collider with preset
+        vUpArray = new Vector2[2];
+        vUpArray[0] = new Vector2(rend.bounds.min.x, rend.bounds.min.y);
+        vUpArray[1] = new Vector2(rend.bounds.max.x, rend.bounds.min.y);
+        vDown.points = vUpArray;
+
+        vLeft = gameObject.AddComponent<EdgeCollider2D>();//createe each collider with preset
+        vUpArray = new Vector2[2];
+        vUpArray[0] = new Vector2(rend.bounds.min.x, rend.bounds.min.y);
+        vUpArray[1] = new Vector2(rend.bounds.min.x, rend.bounds.max.y);
+        vLeft.points = vUpArray;
+
+        vRight = gameObject.AddComponent<EdgeCollider2D>();//createe each collider with preset
+        vUpArray = new Vector2[2];
+        vUpArray[0] = new Vector2(rend.bounds.max.x, rend.bounds.min.y);
+        vUpArray[1] = new Vector2(rend.bounds.max.x, rend.bounds.max.y);
+        vRight.points = vUpArray;
+    }
+    /// <summary>
+    /// Gets sprite bounds.
+    /// </summary>
+    /// <returns>The bounds.</returns>
+    public Bounds GetBounds()
+    {
+        SpriteRenderer rend = GetComponent<SpriteRenderer>();
+        // World-space and axis-aligned, so a rotated sprite gives a larger box than its own rect.
+        return rend.bounds;
+    }
+}

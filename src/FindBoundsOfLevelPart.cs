@@ -1,0 +1,80 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+[RequireComponent(typeof(BoxCollider2D))]
+public class FindBoundsOfLevelPart : MonoBehaviour
+{
+    private BoxCollider2D coll;
+
+    public bool updateInEditor = true;
+
+    void Start()
+    {
+    }
+
+    /// <summary>
+    /// pointTopLeft holds max y and min x, pointRigthBot holds min y and max x. Each child's first
+    /// Renderer in its own hierarchy is used; children without one are skipped.
+    /// </summary>
+    public void FindBounds()
+    {
+        Vector2 pointTopLeft = Vector2.zero;
+        Vector2 pointRigthBot = Vector2.zero;
+
+        Debug.Log(transform.childCount);
+
+        for (int i= 0; i < transform.childCount; i++)
+        {
+            Renderer rend = transform.GetChild(i).GetComponentInChildren<Renderer>();
+
+            if (rend == null)
+            {
+                continue;
+            }
+
+            // i == 0 seeds all four values from the first child instead of from the zero start.
+            if(rend.bounds.max.y > pointTopLeft.y || i == 0)
+            {
+                pointTopLeft.y = rend.bounds.max.y;
+            }
+            if (rend.bounds.min.y < pointRigthBot.y || i == 0)
+            {
+                pointRigthBot.y = rend.bounds.min.y;
+            }
+
+            if (rend.bounds.min.x < pointTopLeft.x || i == 0)
+            {
+                pointTopLeft.x = rend.bounds.min.x;
+            }
+            if (rend.bounds.max.x > pointRigthBot.x || i == 0)
+            {
+                pointRigthBot.x = rend.bounds.max.x;
+            }
+        }
+
+        if (coll == null)
+        {
+            coll = GetComponent<BoxCollider2D>();
+        }
+
+        
+        Vector2 pointCenter = (pointTopLeft + pointRigthBot) / 2;
+        coll.offset = coll.transform.InverseTransformPoint(pointCenter);
+        // Width is already positive from the min/max choice; height takes Abs.
+        coll.size = new Vector3(pointRigthBot.x - pointTopLeft.x, Mathf.Abs(pointRigthBot.y - pointTopLeft.y));
+        Debug.DrawLine(transform.position, pointCenter, Color.red);
+
+
+        // Children move by buf and the parent by -buf, so their world positions stay the same
+        // while the parent's pivot lands on the bounds centre; z is unchanged.
+        Vector3 buf = transform.position - new Vector3(pointCenter.x, pointCenter.y, transform.position.z);
+        for (int i = 0; i < transform.childCount; i++)
+        {
+            transform.GetChild(i).position += buf;
+        }
+
+
+        transform.position -= buf;
+    }
+
+}

@@ -1,0 +1,71 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+
+[ExecuteInEditMode]
+public class GridScalar : MonoBehaviour
+{
+    private GridLayoutGroup grid;
+
+    public bool adaptInUpdate = true;
+    public bool isSquare = true;
+    public Vector2 minSpacing;
+
+    private RectOffset gridPadding;
+    private RectTransform parent;
+
+    private void Awake()
+    {
+        // parent is this object's own RectTransform; without one Adapt does nothing.
+        parent = transform as RectTransform;
+        grid = GetComponent<GridLayoutGroup>();
+        Adapt();
+    }
+
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+        // Always runs in the editor; in play mode only when adaptInUpdate is set.
+        if ((adaptInUpdate || !Application.isPlaying))
+        {
+            if(grid == null)
+            {
+                grid = GetComponent<GridLayoutGroup>();
+                // Skips one frame after fetching the grid.
+                return;
+            }
+
+            Adapt();
+        }
+
+    }
+
+    public void Adapt()
+    {
+        if(parent == null)
+        {
+            return;
+        }
+
+        Vector2 parentSize = new Vector2(parent.rect.width, parent.rect.height);
+        grid.spacing = minSpacing;
+
+        // constraintCount divides both axes. Example: width 1000, count 4, minSpacing.x 10 gives
+        // 1000/4 - 30 = 220.
+        Vector2 size = new Vector2(parentSize.x / grid.constraintCount - (minSpacing.x * (grid.constraintCount - 1)), parentSize.y / grid.constraintCount - (minSpacing.y * (grid.constraintCount - 1)));
+
+        if (isSquare)
+        {
+            float minSide = (size.x < size.y) ? size.x : size.y;
+            size = Vector2.one * minSide;
+        }
+
+        // Spacing is then spread out of the leftover space: (1000 - 4*220) / 4 = 30.
+        grid.spacing = new Vector2((parentSize.x - size.x * grid.constraintCount) / grid.constraintCount, (parentSize.y - size.y * grid.constraintCount) / grid.constraintCount);
+
+        grid.cellSize = size;
+    }
+}
