@@ -92,7 +92,7 @@ namespace Example
             upper.flyingManager = flying;
             upper.addProgressDelay = 0.005f;
             upper.expForLevel = new List<int> { 30, 50, 80, 120, 200 };
-            upper.coinsForRanks = new List<int> { 40, 100, 200, 400 };
+            upper.coinsForRanks = new List<int> { 50, 100, 200, 400 };
             upper.newLevelSound = B.Sound("newLevel");
             upper.doubleExpButton = Button("DoubleExp", upperRect, "DoubleExp").OnClick(upper, "DoubleExp").gameObject;
             RectTransform newLevel = B.Ui("NewLevelPanel", canvas.transform);

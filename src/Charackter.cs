@@ -488,7 +488,11 @@ public class Charackter : MonoBehaviour
         isTeleport = false;
         transform.position += transform.up * MapGenerator.Instance.GetForwardDistance(currentPosInMap, moveDirVector, portalDistance) * MapGenerator.Instance.RoadRend.bounds.size.x;
 
-        PosChanged(MapGenerator.Instance.WorldToMapPos(transform.position), false);
+        // The walker goes on as if it had stepped into the landing cell from the one behind it.
+        Vector2Int landing = MapGenerator.Instance.WorldToMapPos(transform.position);
+        if (landing != lastPos)
+            lastPos = landing - moveDirVector;
+        PosChanged(landing, false);
     }
     public bool isCanMove = true;
     public bool IsCanMove { get { return isCanMove && !IsTrapped; } set { isCanMove = value; } }
@@ -665,7 +669,8 @@ public class Charackter : MonoBehaviour
                 return;
         }
 
-        if (!IsCanMove)
+        // A trap holds the walker in place but leaves it the turn it is due.
+        if (!isCanMove)
             return;
         if (dump && dumpedEvent != null)
             dumpedEvent.Invoke();

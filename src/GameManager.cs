@@ -424,7 +424,7 @@ public class GameManager : MonoBehaviour
                         allCharackters[a].StopGame();
 
                         // The pre-decrement takes playersCount to 0, so the survivor fills the
-                        // first row and ShowFinalPanel later shows place 1.
+                        // first row and Final shows place 1.
                         AddFinalPanel(allCharackters[a], playersCount -= 1);
 
                         // The showFinalPanel check keeps a player who already received rewards
@@ -460,6 +460,9 @@ public class GameManager : MonoBehaviour
         giveMoney += playerController.Money;
         finalPanel.exp.text = "+" + giveExp.ToString() + " exp";
         finalPanel.coins.text = giveMoney.ToString();
+        // playersCount is the player's zero-based place now, so adding one gives the place shown;
+        // ShowFinalPanel opens later, when others may have fallen.
+        finalPanel.place.text = (playersCount + 1).ToString();
 
         // The totals are saved so the final panel and later scenes read the same values.
         PlayerPrefs.SetInt("giveExp", giveExp);
@@ -546,8 +549,6 @@ public class GameManager : MonoBehaviour
 
         gameplayUI.gameObject.SetActive(false);
 
-        // playersCount is zero-based, so adding one gives the place shown to players.
-        finalPanel.place.text = (playersCount + 1).ToString();
         finalPanel.exp.text = "+ " + PlayerPrefs.GetInt("giveExp").ToString() + " exp";
     }
 

@@ -189,12 +189,14 @@ public class UpperPanelScript : MonoBehaviour
     }
     public void GiveCoins(Vector3 pos,int money)
     {
-        // At most flyingCoinsCount coins fly. Each adds money / minCoinCount with integer
-        // division, e.g. 45 over 20 coins adds 2 each. The full amount goes to prefs at once, on top
-        // of the saved total: collectedCoins lags behind while earlier coins still fly.
+        // At most flyingCoinsCount coins fly. Each adds an equal share of what is still in flight,
+        // e.g. 45 over 20 coins adds 2 each and 3 for the last five, so all of money arrives. The full
+        // amount goes to prefs at once, on top of the saved total: collectedCoins lags behind while
+        // earlier coins still fly.
         int minCoinCount = money<=flyingCoinsCount?money:flyingCoinsCount;
+        int coinsLeft = minCoinCount, moneyLeft = money;
         StartCoroutine(flyingManager.Create(coinPrefab, pos, null, coinsText.transform,
-            canvas, minCoinCount, flyingManager.coinsCreateDelay, flyingManager.coinsSpeed,()=>GiveCoinsSilent(money/ minCoinCount)));
+            canvas, minCoinCount, flyingManager.coinsCreateDelay, flyingManager.coinsSpeed,()=>{ int share = moneyLeft / coinsLeft--; moneyLeft -= share; GiveCoinsSilent(share); }));
         PlayerPrefs.SetInt("collectedCoins", PlayerPrefs.GetInt("collectedCoins", 0) + money);
     }
     /// <summary>

@@ -215,11 +215,15 @@ namespace Game.Tests
             int forward = Map.GetForwardDistance(cell, new Vector2Int(1, 0), 3);
             Assert.True(forward > 0);
             float x = Player.transform.position.x;
+            List<Vector2Int> ways = null;
+            Player.rotateToTargetAction = n => ways = new List<Vector2Int>(n);
             Use<PortalBonusScript>(Player);
             Assert.True(Player.IsTeleport);
             Assert.True(Engine.RunUntil(() => !Player.IsTeleport, 1));
             Assert.InRange(Player.transform.position.x - x, forward * Example.Prefabs.Cell, forward * Example.Prefabs.Cell + Player.moveSpeed * 0.5f);
             Assert.False(Player.IsDeath);
+            // It lands as if it had stepped in from the cell behind, which is no way on.
+            Assert.DoesNotContain(Map.WorldToMapPos(Player.transform.position) - new Vector2Int(1, 0), ways);
         }
 
         [Fact]
@@ -232,6 +236,9 @@ namespace Game.Tests
             Transform bars = GameManager.Instance.activeBonusContainer;
             Assert.True(Engine.RunUntil(() => Player.IsTrapped, 3));
             Assert.False(Player.IsCanMove);
+            // A turn that falls due while held (a spring's) is kept.
+            Player.Rotate(180, Player.selfRotationSpeed, true);
+            Assert.True(Engine.RunUntil(() => Player.transform.up.x < -0.99f && Player.IsTrapped, 1));
             Assert.Equal(1, bars.childCount);
             bot.IsCanMove = true;
             bot.transform.position = trap.transform.position;

@@ -206,6 +206,7 @@ namespace Game.Tests
             Assert.Equal(1, Player.KilledCount);
             Assert.Equal("1", Play.Find<Text>("Score").text);
             Player.Kill(bots[3]);
+            bots[4].Kill(null);
             AwardForPlace award = gm.awardsForPlace[6];
             Assert.Equal(award.exp + gm.expForKill, PlayerPrefs.GetInt("giveExp"));
             Assert.Equal(award.money + gm.moneyForKill, PlayerPrefs.GetInt("giveMoney"));

@@ -176,6 +176,8 @@ namespace Game.Tests
             Play.Start("Level", 7, ("TutorialCompleted", 1), ("PlayerLevel", 3), ("collectedCoins", 7));
             PlayerPrefs.SetFloat("Exp", 119);
             Engine.Run(0.1f);
+            // Sixth place: its 50 coins don't split evenly over the 20 flying coins.
+            foreach (Charackter bot in MapGenerator.Instance.SpawnedCharackters.Where(c => !c.IsPlayer).Skip(5).ToList()) bot.Kill(null);
             GameManager.Instance.PlayerController.Kill(null);
             Assert.True(Engine.RunUntil(() => Btn("Menu") != null, 2));
             int exp = PlayerPrefs.GetInt("giveExp"), money = PlayerPrefs.GetInt("giveMoney");
