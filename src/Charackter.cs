@@ -491,7 +491,7 @@ public class Charackter : MonoBehaviour
         // The walker goes on as if it had stepped into the landing cell from the one behind it.
         Vector2Int landing = MapGenerator.Instance.WorldToMapPos(transform.position);
         if (landing != lastPos)
-            lastPos = landing - moveDirVector;
+            lastPos = MapGenerator.Instance.WorldToMapPos(transform.position - transform.up * MapGenerator.Instance.RoadRend.bounds.size.x);
         PosChanged(landing, false);
     }
     public bool isCanMove = true;
