@@ -9,7 +9,7 @@ namespace Example
     public static class Host
     {
         public const int CharLayer = 8, RadarLayer = 9, HoseLayer = 10, FieldLayer = 11, ItemLayer = 12;
-        public static readonly string[] SceneNames = { "Splash", "Menu", "Level" };
+        public static readonly string[] SceneNames = { "Splash", "Menu", "Level", "FirstScene" };
 
         /// <summary>A clean engine with the project's layers, scenes, prefabs and Resources registered.</summary>
         public static void Setup()
@@ -29,6 +29,7 @@ namespace Example
             SceneManager.Register("Splash", SplashScene.Build);
             SceneManager.Register("Menu", MenuScene.Build);
             SceneManager.Register("Level", LevelScene.Build);
+            SceneManager.Register("FirstScene", LeaderBoardScene.Build);
             Engine.Build(() => Prefabs.Build(Engine.PrefabRoot.transform));
             Engine.Build(() => MenuScene.BuildPrefabs(Engine.PrefabRoot.transform));
             LeaderBoardHost.Start();

@@ -1,7 +1,6 @@
 // The "Menu" scene, built as its scene file would hold it: the menu under one root (which StartGameManager
 // destroys once the match starts) and the objects that outlive it (leaderboard, players list, analytics, banner).
 using System.Collections.Generic;
-using GameCore.LeaderBoard;
 using GameCore.Localization;
 using UnityEngine;
 using UnityEngine.UI;
@@ -112,12 +111,8 @@ namespace Example
             Animator jump = B.Animator(free.gameObject, "FreeCoins", B.Clip("Jump", 0.6f, false, (0.3f, "Execute")));
             free.gameObject.AddComponent<AnimationEvents>().executedEvents.AddPersistentListener(menu, "GiveCoins", free.transform);
             free.OnClick(menu, "CoinsForAds", jump);
-            RectTransform nickRect = B.Ui("Nick", main);
-            InputField nickField = nickRect.gameObject.AddComponent<InputField>();
-            nickField.textComponent = B.Text("Nickname", nickRect);
-            NickInputField nick = nickRect.gameObject.AddComponent<NickInputField>();
-            nick.inpField = nickField;
-            nick.maxChars = 12;
+            // The nick field, and the leaderboard (it outlives the menu) that hears its renames.
+            LeaderBoardScene.Board(main);
 
             RectTransform down = B.Ui("DownPanel", canvas.transform);
             down.anchoredPosition = new Vector2(0, -560);
@@ -170,11 +165,6 @@ namespace Example
             BuildStartScreen(root, canvas);
 
             // ---- what outlives the menu ----
-            LeaderBoard board = B.Add<LeaderBoard>("LeaderBoard", null);
-            board.nickDB = board.gameObject.AddComponent<NickDB>();
-            board.nickDB.db = new TextAsset(Host.DataFile("NickDB/nicks.txt"));
-            board.nick = nick;
-            nick.validator = board.gameObject;
             B.Add<PlayersInGameList>("PlayersInGameList", null);
             B.Add<Analytics>("Analytics", null).gameObject.AddComponent<AnalyticManager>();
             B.Add<DontDestroyMyBanner>("Banner", null);

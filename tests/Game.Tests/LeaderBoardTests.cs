@@ -34,27 +34,12 @@ public class LeaderBoardTests : IDisposable
         Assert.True(Engine.RunUntil(() => { if (done()) return true; Thread.Sleep(1); return false; }, seconds));
     }
 
-    // The menu's leaderboard part, as a first run of the game starts it (the nick list read first).
+    // The menu's leaderboard part, as the example's scenes build it: the nick field and the LeaderBoard.
     void Menu()
     {
-        Engine.Build(() =>
-        {
-            nickDB = B.Add<NickDB>("NickDB", null);
-            nickDB.db = new TextAsset(Host.DataFile("NickDB/nicks.txt"));
-        });
-        Engine.Step();
-        Engine.Build(() =>
-        {
-            InputField field = B.Add<InputField>("Nick", null);
-            field.textComponent = B.Text("Text", field.transform);
-            nick = field.gameObject.AddComponent<NickInputField>();
-            nick.inpField = field;
-            lb = B.Add<LeaderBoard>("LeaderBoard", null);
-            lb.nick = nick;
-            lb.nickDB = nickDB;
-            lb.lblCaution = B.Text("Caution", null);
-            nick.validator = lb.gameObject;
-        });
+        Engine.Build(() => lb = LeaderBoardScene.Board(B.Go("Main").transform));
+        nick = lb.nick;
+        nickDB = lb.nickDB;
         Until(() => lb.myName != "");
     }
 
@@ -97,20 +82,26 @@ public class LeaderBoardTests : IDisposable
         string first = lb.myName;
         Assert.StartsWith("Player", first);
         Assert.Equal(first, PlayerPrefs.GetString("Nickname"));
-        Assert.Equal(first[..10], nick.inpField.text);
+        Assert.Equal(first, nick.inpField.text);
 
+        // Each rename goes to the server, which answers a free name; the caution label tells of a taken one.
         nick.inpField.EndEdit("Bob");
-        Assert.Equal("Bob", PlayerPrefs.GetString("Nickname"));
-        Assert.Equal("Bob", lb.myName);
-
-        // The first name is the server's now: asking for it again is refused with a free one.
-        nick.validator = null;
-        nick.inpField.EndEdit(first);
-        lb.StartCoroutine(lb.ValidateCoroutine(nick));
-        Until(() => PlayerPrefs.GetString("Nickname") != "Bob");
-        Assert.Equal(first + "1", PlayerPrefs.GetString("Nickname"));
-        Assert.Equal("Name " + first + " exists. Name changed to " + first + "1", lb.lblCaution.text);
+        Until(() => lb.myName == "Bob");
+        Report("Ann", 1);
+        nick.inpField.EndEdit("Ann");
+        Until(() => lb.myName != "Bob");
+        Assert.Equal("Ann1", PlayerPrefs.GetString("Nickname"));
+        Assert.Equal("Name Ann exists. Name changed to Ann1", lb.lblCaution.text);
         Assert.True(lb.lblCaution.gameObject.activeSelf);
+        Search(2);
+        Assert.Equal(new[] { "Ann", "Ann" }, found);
+
+        // With the server down the typed name stands.
+        server.Stop();
+        nick.inpField.EndEdit("Cid");
+        Until(() => lb.myName == "Cid");
+        Assert.Equal("Cid", PlayerPrefs.GetString("Nickname"));
+        Assert.False(lb.lblCaution.gameObject.activeSelf);
     }
 
     [Fact]
@@ -152,26 +143,26 @@ public class LeaderBoardTests : IDisposable
     }
 
     [Fact]
-    public void PlayWaitsForFifteenPlayers()
+    public void FirstScene_BestsShowsAScoreAddedThere_PlayWaitsForFifteenPlayers()
     {
-        SceneManager.Register("First", () => { });
-        SceneManager.Register("Next", () => { });
-        Menu();
-        FirstScene first = null;
-        Engine.Build(() =>
-        {
-            first = B.Add<FirstScene>("First", null);
-            first.pnlMain = B.Go("Main");
-            first.pnlBests = B.Go("Bests");
-            first.pnlLoading = B.Off(B.Go("Loading"));
-            first.lblSearching = B.Text("Searching", first.pnlLoading.transform);
-        });
-        first.Play();
-        Assert.True(first.pnlLoading.activeSelf && !first.pnlMain.activeSelf);
+        Game.Tests.Play.Start("FirstScene");
+        lb = LeaderBoard.instance;
+        Until(() => lb.myName != "");
+        Assert.True(Game.Tests.Play.Find<Button>("AddScore").Click());
+        Until(() => lb.myScore == 10);
+        Assert.True(Game.Tests.Play.Find<Button>("Bests").Click());
+        BestPlayers bests = UnityEngine.Object.FindObjectOfType<BestPlayers>();
+        Until(() => bests.yourPlace.text != "Connecting to server");
+        Assert.Equal("1. " + lb.myName + "\t\t10", bests.places[0].text);
+        Assert.Equal("1. " + lb.myName + "\t\t10", bests.yourPlace.text);
+
+        FirstScene first = UnityEngine.Object.FindObjectOfType<FirstScene>();
+        Assert.True(Game.Tests.Play.Find<Button>("Play").Click());
+        Assert.True(first.pnlLoading.activeSelf && !first.pnlMain.activeSelf && !first.pnlBests.activeSelf);
         Assert.Equal("Waiting for other players... \t\t1/16", first.lblSearching.text);
         Until(() => first.lblSearching.text.EndsWith("\t\t14/16"));
-        Assert.NotEqual("Next", SceneManager.GetActiveScene().name);
-        Until(() => SceneManager.GetActiveScene().name == "Next");
+        Assert.Equal("FirstScene", SceneManager.GetActiveScene().name);
+        Until(() => SceneManager.GetActiveScene().name == "Menu");
         Assert.Equal("Starting", first.lblSearching.text);
     }
 

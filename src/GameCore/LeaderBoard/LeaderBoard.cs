@@ -95,8 +95,7 @@ namespace GameCore.LeaderBoard
 			if (!(data is NickInputField) || data == null)
 				return;
 			NickInputField inp = (NickInputField)data;
-			PlayerPrefs.SetString("Nickname", inp.value);
-			myName = inp.value;
+			StartCoroutine(ValidateCoroutine(inp));
 		}
 
 		public IEnumerator ValidateCoroutine(NickInputField inp)
@@ -111,6 +110,8 @@ namespace GameCore.LeaderBoard
 			WWW proveName = new WWW(GetURL("change_name", args));
 			yield return proveName;
 			string resultName = proveName.text;
+			if (!string.IsNullOrEmpty(proveName.error))
+				resultName = newName;
 			if (debugLog)
 				Debug.Log("resultName = " + resultName);
 			proveName.Dispose();

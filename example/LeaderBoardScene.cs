@@ -1,0 +1,64 @@
+// The leaderboard module's own first scene ("FirstScene", registered after the game's three, so that
+// FirstScene.Play's build index 1 is the menu), built as its scene file would hold it; and the leaderboard with its
+// nick field, which the menu holds too.
+using GameCore.LeaderBoard;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Example
+{
+    public static class LeaderBoardScene
+    {
+        public static void Build()
+        {
+            Camera cam = B.Add<Camera>("Main Camera", null);
+            cam.tag = "MainCamera";
+            cam.transform.position = new Vector3(0, 0, -10);
+            Canvas canvas = B.Canvas("Canvas");
+            FirstScene first = canvas.gameObject.AddComponent<FirstScene>();
+
+            RectTransform main = B.Ui("pnlMain", canvas.transform);
+            first.pnlMain = main.gameObject;
+            LeaderBoard board = Board(main);
+            MenuScene.Button("Play", main, "Play").OnClick(first, "Play");
+            // A scene wires a public call with its argument: taps that add to the player's score and set it.
+            B.Button("AddScore", main, "+10").OnClick(board, "AddScore", 10);
+            B.Button("SetScore", main, "=100").OnClick(board, "SetScore", 100);
+
+            RectTransform bestsRect = B.Ui("pnlBests", canvas.transform);
+            first.pnlBests = bestsRect.gameObject;
+            BestPlayers bests = bestsRect.gameObject.AddComponent<BestPlayers>();
+            bests.parent = B.Ui("Places", bestsRect).gameObject;
+            bests.places = new Text[bests.countPlaces];
+            for (int i = 0; i < bests.places.Length; i++) bests.places[i] = B.Text("Place" + (i + 1), bests.parent.transform);
+            bests.yourPlace = B.Text("YourPlace", bestsRect);
+            B.Button("Hide", bestsRect, "Hide").OnClick(bests, "Hide");
+            B.Button("Bests", main, "Bests").OnClick(first.pnlBests, "SetActive", true);
+            bestsRect.gameObject.SetActive(false);
+
+            RectTransform loading = B.Ui("pnlLoading", canvas.transform);
+            first.pnlLoading = loading.gameObject;
+            first.lblSearching = B.Text("lblSearching", loading);
+            loading.gameObject.SetActive(false);
+        }
+
+        /// <summary>The nick field and the leaderboard's caution label under parent, and the LeaderBoard with its
+        /// NickDB, which outlives the scene.</summary>
+        public static LeaderBoard Board(Transform parent)
+        {
+            RectTransform nickRect = B.Ui("Nick", parent);
+            InputField nickField = nickRect.gameObject.AddComponent<InputField>();
+            nickField.textComponent = B.Text("Nickname", nickRect);
+            NickInputField nick = nickRect.gameObject.AddComponent<NickInputField>();
+            nick.inpField = nickField;
+            nick.maxChars = 12;
+            LeaderBoard board = B.Add<LeaderBoard>("LeaderBoard", null);
+            board.nickDB = board.gameObject.AddComponent<NickDB>();
+            board.nickDB.db = new TextAsset(Host.DataFile("NickDB/nicks.txt"));
+            board.nick = nick;
+            board.lblCaution = B.Text("NickCaution", parent);
+            nick.validator = board.gameObject;
+            return board;
+        }
+    }
+}
