@@ -105,4 +105,16 @@ namespace Example
             return new ValdavexAudioClip { clip = AudioClip.Blank(name, 0.5f), volume = volume };
         }
     }
+
+    /// <summary>The relay of an object's second clip event, as AnimationEvents relays its first: a clip event reaches
+    /// every relay on the object by the method's name, so this one is called as Finish.</summary>
+    public class FinishEvents : MonoBehaviour
+    {
+        public UnityEvent executedEvents;
+
+        public void Finish()
+        {
+            executedEvents.Invoke();
+        }
+    }
 }

@@ -53,7 +53,11 @@ namespace Example
             gm.boosterButton = B.Button("Booster", ui);
             gm.bonusUIContainer = B.Ui("Boosters", gm.boosterButton.transform);
             gm.bonusIcon = B.Image("BonusIcon", gm.boosterButton.transform);
-            B.Animator(gm.bonusIcon.gameObject, "BonusIcon", B.Clip("Change", 0.25f), B.Clip("Finish", 0.3f));
+            // Halfway through each turn of the icon the roulette's next booster shows; the finish clip ends on the won one
+            // (the icon's second event goes through a second relay: both relays would hear the same method name).
+            B.Animator(gm.bonusIcon.gameObject, "BonusIcon", B.Clip("Change", 0.25f, false, (0.125f, "Execute")), B.Clip("Finish", 0.3f, false, (0.3f, "Finish")));
+            gm.bonusIcon.gameObject.AddComponent<AnimationEvents>().executedEvents.AddPersistentListener(gm, "ChangeRouletSprite");
+            gm.bonusIcon.gameObject.AddComponent<FinishEvents>().executedEvents.AddPersistentListener(gm, "ActivateBonus");
             gm.roulettCurve = B.Curve(0, 0.05f, 0.7f, 0.15f, 1, 0.4f);
             gm.rouletTime = 3;
             gm.uiBarrelsContainer = B.Ui("Barrels", ui);
@@ -105,6 +109,9 @@ namespace Example
             TutorialScript tutorial = B.Add<TutorialScript>("Tutorial", canvas.transform);
             tutorial.finger = B.Image("Finger", canvas.transform).transform;
             tutorial.tutorialText = B.Localized(B.Text("TutorialText", tutorial.transform), "TutorialTurn");
+            // The text's appear clip opens the tutorial; TutorialScript.Awake hides the text once the tutorial is done.
+            B.Animator(tutorial.tutorialText.gameObject, "TutorialText", B.Clip("Appear", 0.2f, false, (0.2f, "Execute"))).runtimeAnimatorController.defaultClip = "Appear";
+            tutorial.tutorialText.gameObject.AddComponent<AnimationEvents>().executedEvents.AddPersistentListener(tutorial, "Phase0");
 
             // ---- the map ----
             MapGenerator map = B.Add<MapGenerator>("MapGenerator", level.transform);

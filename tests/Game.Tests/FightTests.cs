@@ -115,12 +115,15 @@ namespace Game.Tests
             Map.SpawnLootBox(1, Map.WorldToMapPos(Player.transform.position) + new Vector2Int(2, 0));
             Assert.True(Engine.RunUntil(() => booster.gameObject.activeSelf, 3));
             Assert.False(booster.interactable);
-            HashSet<int> shown = new HashSet<int>();
-            Assert.True(Engine.RunUntil(() => { shown.Add(gm.CurrentSelectedBonus); return booster.interactable; }, gm.rouletTime + 1));
-            Assert.True(shown.Count > 1);
+            HashSet<Sprite> shown = new HashSet<Sprite>();
+            Assert.True(Engine.RunUntil(() => { shown.Add(gm.bonusIcon.sprite); return booster.interactable; }, gm.rouletTime + 1));
+            Assert.True(shown.Count > 2);
             Assert.Equal(gm.bonuses[Player.CurrentSelectedBonus].sprite, gm.bonusIcon.sprite);
             Assert.Equal(gm.CurrentSelectedBonus, Player.CurrentSelectedBonus);
             Player.IsCanMove = false;
+            Engine.Run(1);
+            Assert.False(gm.bonusIcon.gameObject.activeSelf);
+            Assert.True(gm.bonuses[Player.CurrentSelectedBonus].gameObject.activeSelf);
             Play.Find<Button>("Booster").Click();
             Assert.False(Player.IsHaveBooster);
             Assert.False(booster.gameObject.activeSelf);

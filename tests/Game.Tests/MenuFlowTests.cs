@@ -212,6 +212,13 @@ namespace Game.Tests
             GameManager gm = GameManager.Instance;
             Assert.True(tutorial.isTutorial);
             Charackter player = gm.PlayerController;
+            Engine.Run(0.3f);
+            Vector3 held = player.transform.position;
+            Engine.Run(tutorial.startWaitTime - 0.2f);
+            Assert.Equal(held, player.transform.position);
+            Assert.False(tutorial.finger.gameObject.activeSelf);
+            Engine.Run(0.2f);
+            Assert.NotEqual(held, player.transform.position);
             foreach (int lesson in new[] { 1, 2 })
             {
                 Assert.True(Engine.RunUntil(() => tutorial.finger.gameObject.activeSelf, 20));
