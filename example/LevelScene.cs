@@ -1,4 +1,6 @@
 // The level scene (the one MenuScript.loadLEvelName names), built as its scene file would hold it.
+using System.Collections.Generic;
+using GameCore.Localization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -34,6 +36,9 @@ namespace Example
             field.size = 1000;
 
             B.Add<FlyingManager>("FlyingManager", null);
+            // The light the characters' blob shadows fall away from, and the touch tracker.
+            B.Add<MyLight>("Light", null).transform.rotation = Quaternion.Euler(20, 0, 0);
+            B.Add<TouchManager>("TouchManager", null);
 
             // ---- the gameplay canvas ----
             GameObject level = B.Go("Level");
@@ -72,6 +77,8 @@ namespace Example
             gm.bubblePrefab = Prefabs.Bubble;
             gm.bubblesCount = 3;
             gm.speedEffect = B.Add<ParticleSystem>("SpeedEffect", cam.transform);
+            // The match's opening horn: once, when the camera first frames a fighter on the ground.
+            B.Add<CircleCollider2D>("Horn", cam.transform).gameObject.AddComponent<TriggerEvent>().invokeEvent.AddPersistentListener(gm, "PlaySound", B.Sound("horn"));
             gm.liveTimeInDeathZone = 5;
             gm.expForKill = 10;
             gm.moneyForKill = 10;
@@ -80,8 +87,11 @@ namespace Example
             final.place = B.Text("Place", final.transform);
             final.exp = B.Text("Exp", final.transform);
             final.coins = B.Text("Coins", final.transform);
-            final.winText = B.Localized(B.Text("Win", final.transform), "Win");
-            final.failText = B.Localized(B.Text("Lose", final.transform), "Lose");
+            final.winText = B.Text("Win", final.transform);
+            final.failText = B.Text("Lose", final.transform);
+            Localizator labels = final.gameObject.AddComponent<Localizator>();
+            labels.lables = new List<Text> { final.winText, final.failText };
+            labels.names = new List<string> { "Win", "Lose" };
             gm.finalPanel = final;
             gm.finalPanelContainer = B.Ui("Standings", final.transform);
             gm.awardsForPlace = new AwardForPlace[10];
@@ -91,6 +101,9 @@ namespace Example
                 StandingsRow(gm.finalPanelContainer, i);
             }
             B.Button("Menu", final.transform, "Menu").OnClick(gm, "LoadMenu");
+            OnButtonLoadScene again = B.Button("Again", final.transform, "Again").gameObject.AddComponent<OnButtonLoadScene>();
+            again.levelName = "Level";
+            again.GetComponent<Button>().OnClick(again, "LoadLevel");
             gm.finalTutorialPanel = B.Ui("FinalTutorialPanel", canvas.transform);
 
             FlashLight flash = B.Add<FlashLight>("Flash", canvas.transform);

@@ -45,6 +45,10 @@ namespace Example
             cam.tag = "MainCamera";
             cam.orthographicSize = 7;
             cam.transform.position = new Vector3(0, 0, -10);
+            // The sky fills the camera's view.
+            SpriteRenderer sky = B.Sprite("Sky", root.transform, 1, 1, -20);
+            sky.drawMode = SpriteDrawMode.Tiled;
+            sky.gameObject.AddComponent<SpriteFitToCamera>();
 
             AudioManager audio = B.Add<AudioManager>("Audio", root.transform);
             audio.audioSourceSounds = B.Add<AudioSource>("Sounds", audio.transform);
@@ -78,6 +82,9 @@ namespace Example
             RectTransform upperRect = B.Ui("UpperPanel", canvas.transform);
             upperRect.anchoredPosition = new Vector2(0, 560);
             menu.upperPanel = PanelAnimator(upperRect.gameObject, "UpperPanel");
+            // Kept clear of a notch (a share of the screen height, in debug), and the bottom panel likewise through it.
+            AdaptIphoneX notch = upperRect.gameObject.AddComponent<AdaptIphoneX>();
+            notch.monoBrov = 0.04f;
             UpperPanelScript upper = upperRect.gameObject.AddComponent<UpperPanelScript>();
             upper.canvas = canvas;
             upper.playerLevelText = B.Text("Level", upperRect);
@@ -122,6 +129,7 @@ namespace Example
             RectTransform down = B.Ui("DownPanel", canvas.transform);
             down.anchoredPosition = new Vector2(0, -560);
             menu.downPanel = PanelAnimator(down.gameObject, "DownPanel");
+            down.gameObject.AddComponent<AdaptIphoneX>().getInfoFrom = notch;
             GameObject shopWindow = BuildShop(root, canvas, shop, menu, scins);
             Sounded(Button("Shop", down, "Shop")).OnClick(shopWindow, "SetActive", true).OnClick(main.gameObject, "SetActive", false);
 
@@ -166,6 +174,10 @@ namespace Example
             bus.AddComponent<BusTrooper>();
             menu.busAnimator = B.Animator(bus, "Bus", B.Clip("FlyAway", 1.5f, false, (1.5f, "Execute")));
             bus.AddComponent<AnimationEvents>().executedEvents.AddPersistentListener(menu, "MakeCanLoad");
+            // The camera follows the bus over the map.
+            CameraFollow follow = cam.gameObject.AddComponent<CameraFollow>();
+            follow.followObject = bus.transform;
+            follow.moveZ = false;
 
             BuildStartScreen(root, canvas);
 

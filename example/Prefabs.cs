@@ -103,6 +103,12 @@ namespace Example
             scin.rightLeg = B.Sprite("RightLeg", c.transform, 0.2f, 0.4f, 2);
             scin.needToHide = new List<Transform> { scin.head.transform, scin.body.transform, scin.leftLeg.transform, scin.rightLeg.transform };
             ch.blowingSprite = B.Sprite("Blowing", c.transform, 1.2f, 1.2f, 5);
+            // The blob shadow: ShadowScript detaches it at start and keeps it on the far side from the level's light,
+            // shown while the body is.
+            ShadowScript shadow = B.Sprite("Shadow", c.transform, 0.8f, 0.8f, 1).gameObject.AddComponent<ShadowScript>();
+            shadow.shadowBlob = shadow.GetComponent<SpriteRenderer>();
+            shadow.source = c.transform;
+            shadow.colorSource = scin.body;
 
             GunScript gun = B.Add<GunScript>("Gun", c.transform);
             gun.transform.localPosition = new Vector3(0, 0.4f, 0);
@@ -163,6 +169,8 @@ namespace Example
             nick.gameObject.SetActive(false);
 
             trooper.parashootAnimator = B.Animator(B.Sprite("Parachute", c.transform, 2, 2, 9).gameObject, "Parachute", B.Clip("Open", 0.3f));
+            // Of the parachutes in the air, the lower one on the screen is drawn in front.
+            trooper.parashootAnimator.gameObject.AddComponent<OrderByYPos>();
             trooper.closedParashoot = B.Off(B.Sprite("ClosedParachute", c.transform, 1, 1, 1).gameObject).AddComponent<DissolveObject>();
             trooper.closedParashoot.rend = trooper.closedParashoot.GetComponent<SpriteRenderer>();
             trooper.closedParashoot.dissolveCurve = B.Curve(0, 1, 1, 0);
@@ -177,7 +185,8 @@ namespace Example
         {
             GameObject g = B.Sprite(name, root, 1, 1, 1).gameObject;
             g.layer = Host.ItemLayer;
-            g.AddComponent<CircleCollider2D>().isTrigger = true;
+            // A crate: its trigger box follows the crate's sprite.
+            g.AddComponent<ColliderToSprite>().GetComponent<BoxCollider2D>().isTrigger = true;
             LootboxScript box = g.AddComponent<LootboxScript>();
             box.type = type;
             box.appearChance = chance;

@@ -12,6 +12,12 @@ namespace Example
             Camera cam = B.Add<Camera>("Main Camera", null);
             cam.tag = "MainCamera";
             cam.transform.position = new Vector3(0, 0, -10);
+            // The splash picture: the camera keeps the reference width in view and the picture fills its height.
+            SpriteSizeToScreen back = B.Sprite("Background", null, 4.5f, 8, -10).gameObject.AddComponent<SpriteSizeToScreen>();
+            back.cam = cam;
+            back.sp = back.GetComponent<SpriteRenderer>();
+            // The frame-rate counter, from here on through every scene.
+            B.Go("FPS").AddComponent<DebugFPS>();
 
             Canvas canvas = B.Canvas("Canvas");
             EvterenLogoScript logo = canvas.gameObject.AddComponent<EvterenLogoScript>();

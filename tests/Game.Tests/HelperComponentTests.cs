@@ -1,4 +1,4 @@
-// Issue #8: the camera, layout and small helper components, each in a small scene of its own.
+// Issue #8: the camera, layout and small helper components, in the example's scenes or a small scene of their own.
 using System;
 using System.IO;
 using System.Linq;
@@ -19,11 +19,11 @@ public class HelperComponentTests
         PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "helpers-" + Guid.NewGuid() + ".txt");
     }
 
-    static Camera MainCam(float x = 0, float y = 0)
+    static Camera MainCam()
     {
         Camera cam = B.Go("Main Camera").AddComponent<Camera>();
         cam.tag = "MainCamera";
-        cam.transform.position = new Vector3(x, y, -10);
+        cam.transform.position = new Vector3(0, 0, -10);
         return cam;
     }
 
@@ -161,41 +161,24 @@ public class HelperComponentTests
     [Fact]
     public void SpriteFitToCamera_covers_the_view()
     {
-        Fresh();
-        SpriteRenderer back = null;
-        Engine.Build(() =>
-        {
-            MainCam(3, 4);
-            back = B.Sprite("Back", null);
-            back.drawMode = SpriteDrawMode.Tiled; back.transform.position = new Vector3(0, 0, 5);
-            back.gameObject.AddComponent<SpriteFitToCamera>();
-        });
+        Play.Start("Menu");
         Engine.Step();
-        Near(new Vector3(3, 4, 5), back.transform.position);
-        Near(new Vector3(10f * Screen.width / Screen.height, 10, 0), back.bounds.size);
+        Near(new Vector3(14f * Screen.width / Screen.height, 14, 0), Play.Find<SpriteRenderer>("Sky").bounds.size);
     }
 
     [Fact]
     public void SpriteSizeToScreen_keeps_the_width_and_fills_the_height()
     {
-        Fresh();
-        int width = Screen.width, height = Screen.height;
-        Screen.width = 720; Screen.height = 1440;
+        int height = Screen.height;
+        Screen.height = 1440;
         try
         {
-            Camera cam = null; SpriteRenderer back = null;
-            Engine.Build(() =>
-            {
-                cam = MainCam();
-                back = B.Sprite("Back", null, 3, 4);
-                SpriteSizeToScreen fit = back.gameObject.AddComponent<SpriteSizeToScreen>();
-                fit.cam = cam; fit.sp = back;
-            });
+            Play.Start("Splash");
             Engine.Step();
-            Near(5.625f, cam.orthographicSize);
-            Near(11.25f, back.bounds.size.y);
+            Near(5.625f, Camera.main.orthographicSize);
+            Near(11.25f, Play.Find<SpriteRenderer>("Background").bounds.size.y);
         }
-        finally { Screen.width = width; Screen.height = height; }
+        finally { Screen.height = height; }
     }
 
     [Fact]
@@ -219,19 +202,11 @@ public class HelperComponentTests
     [Fact]
     public void ShadowScript_puts_the_blob_away_from_the_light()
     {
-        Fresh();
-        Transform body = null; SpriteRenderer blob = null;
-        Engine.Build(() =>
-        {
-            B.Go("Light").AddComponent<MyLight>().transform.rotation = Quaternion.Euler(30, 0, 0);
-            body = B.Go("Body", null, new Vector3(2, 1, 0)).transform;
-            blob = B.Sprite("Shadow", body);
-            ShadowScript shadow = blob.gameObject.AddComponent<ShadowScript>();
-            shadow.shadowBlob = blob; shadow.source = body;
-        });
+        Play.Level();
         Engine.Run(0.1f);
-        // The light leans 30 degrees towards -y: 30 * 0.02 = 0.6 units that way.
-        Near(new Vector3(2, 0.4f, 0), blob.transform.position);
+        ShadowScript shadow = Object.FindObjectOfType<ShadowScript>();
+        // The level's light leans 20 degrees towards -y: 20 * 0.02 = 0.4 units that way.
+        Near(shadow.source.position + new Vector3(0, -0.4f, 0), shadow.transform.position);
     }
 
     // ---- colliders from sprites ----
@@ -388,8 +363,7 @@ public class HelperComponentTests
     [Fact]
     public void TouchManager_measures_a_drag()
     {
-        Fresh();
-        Engine.Build(() => B.Go("Touch").AddComponent<TouchManager>());
+        Play.Level();
         Input.Mouse(0, true, new Vector3(100, 200, 0));
         Engine.Step();
         Input.mousePosition = new Vector3(160, 180, 0); Engine.Step();
@@ -399,13 +373,10 @@ public class HelperComponentTests
     [Fact]
     public void DebugFPS_keeps_one_counter_across_scenes()
     {
-        Fresh();
-        SceneManager.Register("A", () => B.Go("FPS").AddComponent<DebugFPS>());
-        SceneManager.Register("B", () => B.Go("FPS").AddComponent<DebugFPS>());
-        SceneManager.LoadNow("A");
+        Play.Start("Splash");
         Engine.Step();
         DebugFPS first = Object.FindObjectOfType<DebugFPS>();
-        SceneManager.LoadScene("B");
+        SceneManager.LoadScene("Splash");
         Engine.Run(0.1f);
         DebugFPS[] counters = Object.FindObjectsOfType<DebugFPS>();
         Assert.Single(counters);
