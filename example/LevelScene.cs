@@ -1,4 +1,6 @@
 // The level scene (the one MenuScript.loadLEvelName names), built as its scene file would hold it.
+using System.Collections.Generic;
+using GameCore.Localization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -34,6 +36,9 @@ namespace Example
             field.size = 1000;
 
             B.Add<FlyingManager>("FlyingManager", null);
+            // The light the characters' blob shadows fall away from, and the touch tracker.
+            B.Add<MyLight>("Light", null).transform.rotation = Quaternion.Euler(20, 0, 0);
+            B.Add<TouchManager>("TouchManager", null);
 
             // ---- the gameplay canvas ----
             GameObject level = B.Go("Level");
@@ -53,7 +58,11 @@ namespace Example
             gm.boosterButton = B.Button("Booster", ui);
             gm.bonusUIContainer = B.Ui("Boosters", gm.boosterButton.transform);
             gm.bonusIcon = B.Image("BonusIcon", gm.boosterButton.transform);
-            B.Animator(gm.bonusIcon.gameObject, "BonusIcon", B.Clip("Change", 0.25f), B.Clip("Finish", 0.3f));
+            // Halfway through each turn of the icon the roulette's next booster shows; the finish clip ends on the won one
+            // (the icon's second event goes through a second relay: both relays would hear the same method name).
+            B.Animator(gm.bonusIcon.gameObject, "BonusIcon", B.Clip("Change", 0.25f, false, (0.125f, "Execute")), B.Clip("Finish", 0.3f, false, (0.3f, "Finish")));
+            gm.bonusIcon.gameObject.AddComponent<AnimationEvents>().executedEvents.AddPersistentListener(gm, "ChangeRouletSprite");
+            gm.bonusIcon.gameObject.AddComponent<FinishEvents>().executedEvents.AddPersistentListener(gm, "ActivateBonus");
             gm.roulettCurve = B.Curve(0, 0.05f, 0.7f, 0.15f, 1, 0.4f);
             gm.rouletTime = 3;
             gm.uiBarrelsContainer = B.Ui("Barrels", ui);
@@ -68,6 +77,8 @@ namespace Example
             gm.bubblePrefab = Prefabs.Bubble;
             gm.bubblesCount = 3;
             gm.speedEffect = B.Add<ParticleSystem>("SpeedEffect", cam.transform);
+            // The match's opening horn: once, when the camera first frames a fighter on the ground.
+            B.Add<CircleCollider2D>("Horn", cam.transform).gameObject.AddComponent<TriggerEvent>().invokeEvent.AddPersistentListener(gm, "PlaySound", B.Sound("horn"));
             gm.liveTimeInDeathZone = 5;
             gm.expForKill = 10;
             gm.moneyForKill = 10;
@@ -76,8 +87,11 @@ namespace Example
             final.place = B.Text("Place", final.transform);
             final.exp = B.Text("Exp", final.transform);
             final.coins = B.Text("Coins", final.transform);
-            final.winText = B.Localized(B.Text("Win", final.transform), "Win");
-            final.failText = B.Localized(B.Text("Lose", final.transform), "Lose");
+            final.winText = B.Text("Win", final.transform);
+            final.failText = B.Text("Lose", final.transform);
+            Localizator labels = final.gameObject.AddComponent<Localizator>();
+            labels.lables = new List<Text> { final.winText, final.failText };
+            labels.names = new List<string> { "Win", "Lose" };
             gm.finalPanel = final;
             gm.finalPanelContainer = B.Ui("Standings", final.transform);
             gm.awardsForPlace = new AwardForPlace[10];
@@ -87,6 +101,9 @@ namespace Example
                 StandingsRow(gm.finalPanelContainer, i);
             }
             B.Button("Menu", final.transform, "Menu").OnClick(gm, "LoadMenu");
+            OnButtonLoadScene again = B.Button("Again", final.transform, "Again").gameObject.AddComponent<OnButtonLoadScene>();
+            again.levelName = "Level";
+            again.GetComponent<Button>().OnClick(again, "LoadLevel");
             gm.finalTutorialPanel = B.Ui("FinalTutorialPanel", canvas.transform);
 
             FlashLight flash = B.Add<FlashLight>("Flash", canvas.transform);
@@ -105,6 +122,9 @@ namespace Example
             TutorialScript tutorial = B.Add<TutorialScript>("Tutorial", canvas.transform);
             tutorial.finger = B.Image("Finger", canvas.transform).transform;
             tutorial.tutorialText = B.Localized(B.Text("TutorialText", tutorial.transform), "TutorialTurn");
+            // The text's appear clip opens the tutorial; TutorialScript.Awake hides the text once the tutorial is done.
+            B.Animator(tutorial.tutorialText.gameObject, "TutorialText", B.Clip("Appear", 0.2f, false, (0.2f, "Execute"))).runtimeAnimatorController.defaultClip = "Appear";
+            tutorial.tutorialText.gameObject.AddComponent<AnimationEvents>().executedEvents.AddPersistentListener(tutorial, "Phase0");
 
             // ---- the map ----
             MapGenerator map = B.Add<MapGenerator>("MapGenerator", level.transform);
