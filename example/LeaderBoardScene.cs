@@ -21,6 +21,10 @@ namespace Example
             first.pnlMain = main.gameObject;
             LeaderBoard board = Board(main);
             MenuScene.Button("Play", main, "Play").OnClick(first, "Play");
+            // Beside Play, which waits for opponents first: the menu at once.
+            OnButtonLoadScene menu = B.Button("Menu", main, "Menu").gameObject.AddComponent<OnButtonLoadScene>();
+            menu.levelName = "Menu";
+            menu.GetComponent<Button>().OnClick(menu, "LoadLevel");
             // A scene wires a public call with its argument: taps that add to the player's score and set it.
             B.Button("AddScore", main, "+10").OnClick(board, "AddScore", 10);
             B.Button("SetScore", main, "=100").OnClick(board, "SetScore", 100);

@@ -101,9 +101,6 @@ namespace Example
                 StandingsRow(gm.finalPanelContainer, i);
             }
             B.Button("Menu", final.transform, "Menu").OnClick(gm, "LoadMenu");
-            OnButtonLoadScene again = B.Button("Again", final.transform, "Again").gameObject.AddComponent<OnButtonLoadScene>();
-            again.levelName = "Level";
-            again.GetComponent<Button>().OnClick(again, "LoadLevel");
             gm.finalTutorialPanel = B.Ui("FinalTutorialPanel", canvas.transform);
 
             FlashLight flash = B.Add<FlashLight>("Flash", canvas.transform);

@@ -78,12 +78,14 @@ namespace Example
             shop.inactiveColor = new Color(0.6f, 0.6f, 0.6f, 1);
 
             // ---- the upper panel: level, rank, experience, coins ----
-            RectTransform upperRect = B.Ui("UpperPanel", canvas.transform);
+            // The safe areas, stretched over the canvas: kept clear of a notch (a share of the screen height, in
+            // debug), the top one holding the upper panel, and the bottom one, through it, the lower panel.
+            RectTransform topArea = Stretched("TopSafeArea", canvas.transform);
+            AdaptIphoneX notch = topArea.gameObject.AddComponent<AdaptIphoneX>();
+            notch.monoBrov = 0.04f;
+            RectTransform upperRect = B.Ui("UpperPanel", topArea);
             upperRect.anchoredPosition = new Vector2(0, 560);
             menu.upperPanel = PanelAnimator(upperRect.gameObject, "UpperPanel");
-            // Kept clear of a notch (a share of the screen height, in debug), and the bottom panel likewise through it.
-            AdaptIphoneX notch = upperRect.gameObject.AddComponent<AdaptIphoneX>();
-            notch.monoBrov = 0.04f;
             UpperPanelScript upper = upperRect.gameObject.AddComponent<UpperPanelScript>();
             upper.canvas = canvas;
             upper.playerLevelText = B.Text("Level", upperRect);
@@ -121,10 +123,11 @@ namespace Example
             // The nick field, and the leaderboard (it outlives the menu) that hears its renames.
             LeaderBoardScene.Board(main);
 
-            RectTransform down = B.Ui("DownPanel", canvas.transform);
+            RectTransform bottomArea = Stretched("BottomSafeArea", canvas.transform);
+            bottomArea.gameObject.AddComponent<AdaptIphoneX>().getInfoFrom = notch;
+            RectTransform down = B.Ui("DownPanel", bottomArea);
             down.anchoredPosition = new Vector2(0, -560);
             menu.downPanel = PanelAnimator(down.gameObject, "DownPanel");
-            down.gameObject.AddComponent<AdaptIphoneX>().getInfoFrom = notch;
             GameObject shopWindow = BuildShop(root, canvas, shop, menu, scins);
             Sounded(Button("Shop", down, "Shop")).OnClick(shopWindow, "SetActive", true).OnClick(main.gameObject, "SetActive", false);
 
@@ -317,6 +320,15 @@ namespace Example
             a.runtimeAnimatorController.defaultClip = "Appear";
             g.AddComponent<Disactivater>();
             return a;
+        }
+
+        static RectTransform Stretched(string name, Transform parent)
+        {
+            RectTransform r = B.Ui(name, parent);
+            r.anchorMin = Vector2.zero;
+            r.anchorMax = Vector2.one;
+            r.sizeDelta = Vector2.zero;
+            return r;
         }
 
         static Button Sounded(Button b)

@@ -103,10 +103,10 @@ namespace Example
             scin.rightLeg = B.Sprite("RightLeg", c.transform, 0.2f, 0.4f, 2);
             scin.needToHide = new List<Transform> { scin.head.transform, scin.body.transform, scin.leftLeg.transform, scin.rightLeg.transform };
             ch.blowingSprite = B.Sprite("Blowing", c.transform, 1.2f, 1.2f, 5);
-            // The blob shadow: ShadowScript detaches it at start and keeps it on the far side from the level's light,
-            // shown while the body is.
-            ShadowScript shadow = B.Sprite("Shadow", c.transform, 0.8f, 0.8f, 1).gameObject.AddComponent<ShadowScript>();
-            shadow.shadowBlob = shadow.GetComponent<SpriteRenderer>();
+            // The blob shadow: ShadowScript, on an object of its own, detaches at start and keeps its blob on the far
+            // side from the level's light, shown while the body is.
+            ShadowScript shadow = B.Add<ShadowScript>("Shadow", c.transform);
+            shadow.shadowBlob = B.Sprite("Blob", shadow.transform, 0.8f, 0.8f, 1);
             shadow.source = c.transform;
             shadow.colorSource = scin.body;
 

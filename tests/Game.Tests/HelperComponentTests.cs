@@ -200,13 +200,25 @@ public class HelperComponentTests
     }
 
     [Fact]
-    public void ShadowScript_puts_the_blob_away_from_the_light()
+    public void ShadowScript_puts_the_blob_away_from_the_light_while_the_body_shows()
     {
         Play.Level();
         Engine.Run(0.1f);
-        ShadowScript shadow = Object.FindObjectOfType<ShadowScript>();
+        ShadowScript shadow = Object.FindObjectsOfType<ShadowScript>().First(s => !s.source.GetComponent<Charackter>().isPlayer);
+        Charackter bot = shadow.source.GetComponent<Charackter>();
         // The level's light leans 20 degrees towards -y: 20 * 0.02 = 0.4 units that way.
-        Near(shadow.source.position + new Vector3(0, -0.4f, 0), shadow.transform.position);
+        Near(shadow.source.position + new Vector3(0, -0.4f, 0), shadow.shadowBlob.transform.position);
+        bot.IsStealthUse = true;
+        Engine.Step();
+        Assert.False(shadow.shadowBlob.gameObject.activeSelf);
+        bot.IsStealthUse = false;
+        Engine.Run(0.5f);
+        Assert.True(shadow.shadowBlob.gameObject.activeSelf);
+        Near(shadow.source.position + new Vector3(0, -0.4f, 0), shadow.shadowBlob.transform.position);
+        // A popped character's shadow goes with it.
+        bot.DestroyCharackter();
+        Engine.Run(0.1f);
+        Assert.True(shadow == null);
     }
 
     // ---- colliders from sprites ----
