@@ -20,6 +20,7 @@ public class FindBoundsOfLevelPart : MonoBehaviour
     {
         Vector2 pointTopLeft = Vector2.zero;
         Vector2 pointRigthBot = Vector2.zero;
+        bool isFirst = true;
 
         Debug.Log(transform.childCount);
 
@@ -32,24 +33,25 @@ public class FindBoundsOfLevelPart : MonoBehaviour
                 continue;
             }
 
-            // i == 0 seeds all four values from the first child instead of from the zero start.
-            if(rend.bounds.max.y > pointTopLeft.y || i == 0)
+            // The first child with a renderer seeds all four values instead of the zero start.
+            if(rend.bounds.max.y > pointTopLeft.y || isFirst)
             {
                 pointTopLeft.y = rend.bounds.max.y;
             }
-            if (rend.bounds.min.y < pointRigthBot.y || i == 0)
+            if (rend.bounds.min.y < pointRigthBot.y || isFirst)
             {
                 pointRigthBot.y = rend.bounds.min.y;
             }
 
-            if (rend.bounds.min.x < pointTopLeft.x || i == 0)
+            if (rend.bounds.min.x < pointTopLeft.x || isFirst)
             {
                 pointTopLeft.x = rend.bounds.min.x;
             }
-            if (rend.bounds.max.x > pointRigthBot.x || i == 0)
+            if (rend.bounds.max.x > pointRigthBot.x || isFirst)
             {
                 pointRigthBot.x = rend.bounds.max.x;
             }
+            isFirst = false;
         }
 
         if (coll == null)
@@ -59,8 +61,9 @@ public class FindBoundsOfLevelPart : MonoBehaviour
 
         
         Vector2 pointCenter = (pointTopLeft + pointRigthBot) / 2;
-        // Width is already positive from the min/max choice; height takes Abs.
-        coll.size = new Vector3(pointRigthBot.x - pointTopLeft.x, Mathf.Abs(pointRigthBot.y - pointTopLeft.y));
+        // Width is already positive from the min/max choice; height takes Abs. Both are world sizes,
+        // taken into the collider's local units by the part's scale.
+        coll.size = new Vector3((pointRigthBot.x - pointTopLeft.x) / transform.lossyScale.x, Mathf.Abs(pointRigthBot.y - pointTopLeft.y) / transform.lossyScale.y);
         Debug.DrawLine(transform.position, pointCenter, Color.red);
 
 

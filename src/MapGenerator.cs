@@ -320,9 +320,9 @@ public class MapGenerator : MonoBehaviour
 		List<Vector2Int> keyPoints = new List<Vector2Int>();
 
 		// The map is split into partSize squares with one key point tried per square. Example:
-		// minDistance 3, filling 1 gives 6. Filling 0 divides by zero and yields a float infinity
-		// before the int cast.
-		int partSize = (int)(minDistance / filling) * 2;
+		// minDistance 3, filling 1 gives 6. Filling 0 divides by zero; the quotient is capped at
+		// mapSize (one square) and the size kept at least 1, so minDistance 0 still advances.
+		int partSize = Mathf.Max(1, (int)Mathf.Min(minDistance / filling, mapSize) * 2);
 
 		for (int i = 0; i < mapSize; i += partSize)
 		{
@@ -601,7 +601,7 @@ public class MapGenerator : MonoBehaviour
 			// toward that neighbour.
 			if (neighbours.Count == 1)
 			{
-				var dumperSnap = Instantiate(dumperPrefab, roadMap[filledPoints[i].x, filledPoints[i].y].transform.position, Quaternion.identity);
+				var dumperSnap = Instantiate(dumperPrefab, roadMap[filledPoints[i].x, filledPoints[i].y].transform.position, Quaternion.identity, mapParent);
 				dumperSnap.transform.rotation = BaseHelpScript.GetLookRotation(dumperSnap.transform.position, roadMap[neighbours[0].x, neighbours[0].y].transform.position, -90);
 			}
 		}
@@ -738,6 +738,10 @@ public class MapGenerator : MonoBehaviour
 		if (spawnPointsSnap.Count < lootboxCount)
 		{
 			lootboxCount = spawnPointsSnap.Count;
+		}
+		if (spawnLootboxesCoroutine != null)
+		{
+			StopCoroutine(spawnLootboxesCoroutine);
 		}
 		// The live list is passed, not the snapshot. Points later removed by other code also
 		// vanish from loot spawning.
@@ -955,7 +959,7 @@ public class MapGenerator : MonoBehaviour
 						if (cleaned.Count == 3)
 						{
 							if ((Mathf.Abs(neighboursResult.x) == cleaned.Count || (Mathf.Abs(neighboursResult.x) == 1 && uncleaned.Count == 1)) && neighboursResult.y == 0
-							|| (neighboursResult.x == 0 && (Mathf.Abs(neighboursResult.y) == cleaned.Count || Mathf.Abs(neighboursResult.x) == 1 && uncleaned.Count == 1)))
+							|| (neighboursResult.x == 0 && (Mathf.Abs(neighboursResult.y) == cleaned.Count || Mathf.Abs(neighboursResult.y) == 1 && uncleaned.Count == 1)))
 							{
 								map[x, y] = false;
 								changed = true;
@@ -1094,6 +1098,14 @@ public class MapGenerator : MonoBehaviour
 			}
 		}
 		spawnedCharackters.Clear();
+		for (int i = 0; i < spawnedLootboxes.Count; i++)
+		{
+			if (spawnedLootboxes[i] != null)
+			{
+				Destroy(spawnedLootboxes[i].gameObject);
+			}
+		}
+		spawnedLootboxes.Clear();
 		// Children are removed from the end so the remaining indices stay valid. DestroyImmediate
 		// is used in the editor because Destroy is deferred.
 		for (int i = mapParent.childCount - 1; i >= 0; i--)

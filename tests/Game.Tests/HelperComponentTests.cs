@@ -238,6 +238,11 @@ public class HelperComponentTests
         Assert.Equal(4, border.GetComponents<Collider2D>().Length);
         Assert.Equal(new[] { "(-4.0, 3.0) (4.0, 3.0)", "(-4.0, -3.0) (4.0, -3.0)", "(-4.0, -3.0) (-4.0, 3.0)", "(4.0, -3.0) (4.0, 3.0)" },
             border.GetComponents<EdgeCollider2D>().Select(e => string.Join(" ", e.points)));
+        // Moved and scaled, the edges still lie on the sprite's bounds.
+        border.transform.position = new Vector3(3, 1, 0); border.transform.localScale = new Vector3(2, 2, 1);
+        border.Generate();
+        Near(border.GetBounds().max, border.GetComponents<EdgeCollider2D>()[0].bounds.max);
+        Near(border.GetBounds().min, border.GetComponents<EdgeCollider2D>()[1].bounds.min);
     }
 
     [Fact]
@@ -263,6 +268,7 @@ public class HelperComponentTests
         Engine.Build(() =>
         {
             part = B.Go("Part", null, new Vector3(1, 1, 0)).transform;
+            B.Go("Empty", part); // a first child without a renderer seeds nothing
             a = B.Sprite("A", part, 2, 2).transform; a.position = new Vector3(2, 1, 0);
             b = B.Sprite("B", part, 2, 2).transform; b.position = new Vector3(6, 3, 0);
             part.gameObject.AddComponent<FindBoundsOfLevelPart>();

@@ -24,6 +24,14 @@ namespace Game.Tests
         public void MapGeneratesOneConnectedRoadNetworkWithCharactersOnRoads()
         {
             foreach (int seed in new[] { 1, 7, 42 }) CheckMap(seed);
+            // minDistance 0, allowed in the inspector, still ends with a map (generated again from the editor's menu).
+            MapGenerator map = MapGenerator.Instance;
+            map.minDistance = 0;
+            Application.isEditor = true;
+            bool done = System.Threading.Tasks.Task.Run(() => map.MapGenerationCoruetine().MoveNext()).Wait(30000);
+            Application.isEditor = false;
+            Assert.True(done);
+            Assert.Contains(true, map.map.Cast<bool>());
         }
 
         static void CheckMap(int seed)
