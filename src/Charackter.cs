@@ -82,7 +82,7 @@ public class Charackter : MonoBehaviour
     }
     public void StartGame()
     {
-        needAngle = transform.rotation.z;
+        needAngle = transform.rotation.eulerAngles.z;
         if (IsPlayer)
         {
             // The stored booster is consumed once: it is reset to -1 so the next match starts
@@ -502,7 +502,7 @@ public class Charackter : MonoBehaviour
     /// </summary>
     public void StopBlowing()
     {
-        if (blowingCharackter != null && !isDeath)
+        if ((object)blowingCharackter != null && !isDeath)
         {
             blowingIter = 0;
             blowingCharackter = null;
@@ -823,9 +823,8 @@ public class Charackter : MonoBehaviour
     {
         if (isDeath)
             return;
-        // isBlowingBy reads blowingCharackter != null, so this guard can only hold when that field
-        // is a destroyed Unity object comparing equal to null.
-        if (isBlowingBy && blowingCharackter == null)
+        // A blower destroyed mid-blow (it compares equal to null) lets its victim go.
+        if ((object)blowingCharackter != null && blowingCharackter == null)
             StopBlowing();
         if (target != null)
             Debug.DrawLine(transform.position, target.position, Color.cyan);

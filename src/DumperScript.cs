@@ -19,7 +19,8 @@ public class DumperScript : MonoBehaviour
         anim.SetTrigger("Dump");
         GameManager.Instance.PlaySound(dumpSound, charackter);
         // Each entry appends, so a character re-entering before Dump is rotated again.
-        dumpingCharackters.Add(charackter);
+        if (charackter != null)
+            dumpingCharackters.Add(charackter);
     }
     private void OnMouseDown()
     {

@@ -73,6 +73,7 @@ public class GunScript : MonoBehaviour
             }
             else
             {
+                transform.localPosition = new Vector3(transform.localPosition.x, originPosY + shootCurve.Evaluate(1), transform.localPosition.z);
                 shootAnim = false;
             }
         }

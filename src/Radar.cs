@@ -78,11 +78,10 @@ public class Radar : MonoBehaviour
 
                     Transform curTarget = targetsInTrigger[a];
                     Charackter charEnemy = curTarget.GetComponent<Charackter>();
-                    // A stealthed enemy ends this pass, so entries after it are not checked on
-                    // this pass.
+                    // A stealthed enemy is skipped; the entries after it are still checked.
                     if (charEnemy != null && charEnemy.IsStealthUse)
                     {
-                        break;
+                        continue;
                     }
                     // The target switches only to something closer than the current one.
                     if(parent.Target == null || (curTarget.transform.position - transform.position).sqrMagnitude < 

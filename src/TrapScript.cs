@@ -77,7 +77,7 @@ public class TrapScript : MonoBehaviour {
             yield return null;
         }
 
-        if (trappedCharackter != null && trappedCharackter.IsPlayer)
+        if (activeBonusUI != null)
             GameManager.Instance.RemoveActiveBonus(activeBonusUI);
 
         Disactivate();

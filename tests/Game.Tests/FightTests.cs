@@ -77,6 +77,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AVictimIsLetGoWhenItsBlowerDies()
+        {
+            Charackter bot = Duel();
+            Player.GiveBarrel();
+            Player.Shoot();
+            Assert.True(Engine.RunUntil(() => bot.isBlowingBy, 2));
+            Player.Kill(null);
+            Assert.True(Engine.RunUntil(() => bot.IsCanMove && bot.GetComponent<Collider2D>().enabled, 1));
+        }
+
+        [Fact]
+        public void RadarSkipsAStealthedEnemyForTheNextOne()
+        {
+            Charackter bot = Duel();
+            Player.IsStealthUse = true;
+            bot.Target = null;
+            Engine.Step();
+            Charackter other = Map.SpawnedCharackters.First(c => c != Player && c != bot);
+            other.gameObject.SetActive(true);
+            other.IsCanMove = false;
+            Place(other, Player.CurrentPos, -90);
+            Assert.True(Engine.RunUntil(() => bot.Target == other.transform, 6));
+        }
+
+        [Fact]
         public void BulletsBoxGivesABarrelThatFillsTheScreenAndAShotEmptiesIt()
         {
             Duel();
@@ -276,6 +301,12 @@ namespace Game.Tests
             Vector2Int from = Map.FindNeighbors(end, true)[0];
             Charackter bot = Map.SpawnedCharackters.First(c => !c.IsPlayer);
             foreach (Charackter c in Map.SpawnedCharackters) if (c != bot) c.gameObject.SetActive(false);
+            // Something that is no character sets the spring off first.
+            GameObject stone = Example.B.Go("Stone", null, Example.Host.CharLayer);
+            stone.AddComponent<CircleCollider2D>();
+            stone.transform.position = spring.transform.position;
+            Engine.Run(0.3f);
+            stone.SetActive(false);
             Vector2Int dir = end - from;
             Place(bot, from, dir.x != 0 ? -90 * dir.x : (dir.y > 0 ? 0 : 180));
             Vector3 heading = bot.transform.up;
