@@ -46,8 +46,8 @@ namespace Example
             loading.gameObject.SetActive(false);
         }
 
-        /// <summary>The nick field and the leaderboard's caution label under parent, and the LeaderBoard with its
-        /// NickDB, which outlives the scene.</summary>
+        /// <summary>The nick field with its length caution, the leaderboard's caution label under parent, and the
+        /// LeaderBoard with its NickDB, which outlives the scene.</summary>
         public static LeaderBoard Board(Transform parent)
         {
             RectTransform nickRect = B.Ui("Nick", parent);
@@ -56,6 +56,7 @@ namespace Example
             NickInputField nick = nickRect.gameObject.AddComponent<NickInputField>();
             nick.inpField = nickField;
             nick.maxChars = 12;
+            nick.lblCaution = B.Text("NickLimit", nickRect);
             LeaderBoard board = B.Add<LeaderBoard>("LeaderBoard", null);
             board.nickDB = board.gameObject.AddComponent<NickDB>();
             board.nickDB.db = new TextAsset(Host.DataFile("NickDB/nicks.txt"));

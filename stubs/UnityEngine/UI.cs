@@ -73,15 +73,26 @@ namespace UnityEngine.UI
         public Text placeholder;
         public SubmitEvent onEndEdit = new SubmitEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
+        public delegate char OnValidateInput(string text, int charIndex, char addedChar);
+        public OnValidateInput onValidateInput;
         [NonSerialized] public bool isFocused;
         public void ActivateInputField() { isFocused = true; }
 
-        /// <summary>Host: the player types a text and ends the edit.</summary>
+        /// <summary>Host: the player clears the field, types a text key by key and ends the edit. Each key goes
+        /// to onValidateInput first (a 0 drops it), then the character limit, then onValueChanged.</summary>
         public void EndEdit(string typed)
         {
-            text = characterLimit > 0 && typed.Length > characterLimit ? typed.Substring(0, characterLimit) : typed;
+            text = "";
             if (textComponent != null) textComponent.text = text;
             onValueChanged.Invoke(text);
+            foreach (char key in typed)
+            {
+                char c = onValidateInput != null ? onValidateInput(text, text.Length, key) : key;
+                if (c == 0 || characterLimit > 0 && text.Length >= characterLimit) continue;
+                text += c;
+                if (textComponent != null) textComponent.text = text;
+                onValueChanged.Invoke(text);
+            }
             isFocused = false;
             onEndEdit.Invoke(text);
         }

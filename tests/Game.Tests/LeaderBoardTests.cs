@@ -95,6 +95,12 @@ public class LeaderBoardTests : IDisposable
         Assert.True(lb.lblCaution.gameObject.activeSelf);
         Search(2);
         Assert.Equal(new[] { "Ann", "Ann" }, found);
+        // Keys past the limit are dropped, with its caution; a taken name at the limit is played under its free variant.
+        Report("Dorothy-Anne", 1);
+        nick.inpField.EndEdit("Dorothy-Annette");
+        Assert.True(nick.lblCaution.gameObject.activeSelf);
+        Until(() => PlayerPrefs.GetString("Nickname") == "Dorothy-Anne1");
+        Assert.Equal("Dorothy-Anne1", lb.myName);
 
         // With the server down the typed name stands.
         server.Stop();

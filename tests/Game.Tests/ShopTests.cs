@@ -322,6 +322,10 @@ namespace Game.Tests
             Assert.Equal(2, Localizer.dictionary.Count);
             Resources.Load<Localization>("Localization/English").asset = new TextAsset("a\tA\na\tB");
             Assert.Throws<System.ArgumentException>(() => Localizer.instance.SetLang(LangCode.English));
+            // A language with no table shows every key as itself.
+            Resources.Load<Localization>("Localization/English").langCode = LangCode.Russian;
+            Localizer.instance.SetLang(LangCode.English);
+            Assert.Equal("a", Text("a"));
             Example.Host.Setup();
             Localizer.instance.SetLang(LangCode.English);
         }

@@ -84,6 +84,7 @@ namespace GameCore.LeaderBoard
 			string resultStr = www.text;
 			if (!string.IsNullOrEmpty(www.error)) {
 				yourPlace.text = "Connection problem";
+				www.Dispose();
 				yield break;
 			}
 			www.Dispose();
@@ -114,6 +115,7 @@ namespace GameCore.LeaderBoard
 			resultStr = www.text;
 			if (!string.IsNullOrEmpty(www.error)) {
 				yourPlace.text = "Connection problem";
+				www.Dispose();
 				yield break;
 			}
 			www.Dispose();

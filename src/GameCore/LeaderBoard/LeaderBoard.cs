@@ -124,7 +124,7 @@ namespace GameCore.LeaderBoard
 			} else if (lblCaution)
 				lblCaution.gameObject.SetActive(false);
 			PlayerPrefs.SetString("Nickname", resultName);
-			myName = inp.value;
+			myName = resultName;
 		}
 
 		public void FindRandomPlayers()

@@ -22,6 +22,7 @@ namespace GameCore.LeaderBoard
 			if (inpField) {
 				inpField.onValueChanged.AddListener(a => ValueChanged());
 				inpField.onEndEdit.AddListener(a => EndEdit());
+				inpField.onValidateInput += Validate;
 				inpField.characterLimit = maxChars + 1;
 			}
 		}
@@ -43,10 +44,12 @@ namespace GameCore.LeaderBoard
 		}
 		char Validate(string value, int index, char ch)
 		{
-			if (index == maxChars) {
+			if (value.Length >= maxChars) {
 				inpField.textComponent.gameObject.SetActive(false);
-				lblCaution.gameObject.SetActive(true);
+				if (lblCaution)
+					lblCaution.gameObject.SetActive(true);
 				tooLongVal = true;
+				return '\0';
 			}
 			return ch;
 		}

@@ -88,7 +88,7 @@ namespace GameCore.Localization
         public void SetLang(LangCode code)
         {
             Language = code;
-            // Replaces the whole table. The result is null when no Localization asset has this
+            // Replaces the whole table. The result is empty when no Localization asset has this
             // code.
             dictionary = ReadFromTextAsset(rootPath, code);
             PlayerPrefs.SetString(keyPref, code.ToString());
@@ -123,7 +123,7 @@ namespace GameCore.Localization
                     return ReadFromTextAsset(locs[i].asset, lang);
                 }
             }
-            return null;
+            return new Dictionary<string, string>();
         }
         private static Dictionary<string, string> ReadFromTextAsset(TextAsset textAsset, LangCode lang)
         {
