@@ -54,8 +54,8 @@ public class GridScalar : MonoBehaviour
         grid.spacing = minSpacing;
 
         // constraintCount divides both axes. Example: width 1000, count 4, minSpacing.x 10 gives
-        // 1000/4 - 30 = 220.
-        Vector2 size = new Vector2(parentSize.x / grid.constraintCount - (minSpacing.x * (grid.constraintCount - 1)), parentSize.y / grid.constraintCount - (minSpacing.y * (grid.constraintCount - 1)));
+        // (1000 - 30)/4 = 242.5.
+        Vector2 size = new Vector2((parentSize.x - minSpacing.x * (grid.constraintCount - 1)) / grid.constraintCount, (parentSize.y - minSpacing.y * (grid.constraintCount - 1)) / grid.constraintCount);
 
         if (isSquare)
         {
@@ -63,7 +63,7 @@ public class GridScalar : MonoBehaviour
             size = Vector2.one * minSide;
         }
 
-        // Spacing is then spread out of the leftover space: (1000 - 4*220) / 4 = 30.
+        // Spacing is then spread out of the leftover space: (1000 - 4*242.5) / 4 = 7.5.
         grid.spacing = new Vector2((parentSize.x - size.x * grid.constraintCount) / grid.constraintCount, (parentSize.y - size.y * grid.constraintCount) / grid.constraintCount);
 
         grid.cellSize = size;

@@ -18,7 +18,7 @@ public class PlayersInGameList : MonoBehaviour
         if (ch.Length > 1){
             for(int i = ch.Length-1; i>=0; i--){
                 if (ch[i] != this){
-                    Destroy(ch[i]);
+                    Destroy(ch[i].gameObject);
                 }
             }
         }

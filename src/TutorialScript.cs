@@ -94,7 +94,8 @@ public class TutorialScript : MonoBehaviour
         // This is a one-shot listener on turnRightBtn. Once both turns are done it hands out a
         // barrel, and it removes itself before invoking onClick again, so the second invoke does
         // not run this lambda.
-        addedAction = new UnityAction(()=> 
+        UnityAction action = null;
+        addedAction = action = new UnityAction(()=> 
         {
             turnLeftFinish = true;
             if (MovementTutorialFinish)
@@ -105,9 +106,9 @@ public class TutorialScript : MonoBehaviour
             GameManager.Instance.turnLeftBtn.image.color = new Color(0, 0, 0, 0);
             finger.gameObject.SetActive(false);
             Analytics.SendEvent("TutorialPhase1Finish", GAProgressionStatus.Complete, true);
-            // RemoveListener needs the same delegate instance. AddedAction returns addedAction,
-            // which is this lambda only until another lesson replaces it.
-            GameManager.Instance.turnRightBtn.onClick.RemoveListener(instance.AddedAction);
+            // RemoveListener needs the same delegate instance: action, not AddedAction, which
+            // another lesson may have replaced meanwhile.
+            GameManager.Instance.turnRightBtn.onClick.RemoveListener(action);
             GameManager.Instance.turnRightBtn.onClick.Invoke();
         });
         GameManager.Instance.turnRightBtn.onClick.AddListener(addedAction);
@@ -121,7 +122,8 @@ public class TutorialScript : MonoBehaviour
         GameManager.Instance.turnRightBtn.image.color = new Color(0, 0, 0, alphaForButtons);
         ManageCharacktersMovement(false);
 
-        addedAction = new UnityAction(() => 
+        UnityAction action = null;
+        addedAction = action = new UnityAction(() => 
         {
             turnRightFinish = true;
             if (MovementTutorialFinish)
@@ -132,7 +134,7 @@ public class TutorialScript : MonoBehaviour
             GameManager.Instance.turnRightBtn.image.color = new Color(0, 0, 0, 0);
             finger.gameObject.SetActive(false);
             Analytics.SendEvent("TutorialPhase2Finish", GAProgressionStatus.Complete, true);
-            GameManager.Instance.turnLeftBtn.onClick.RemoveListener(instance.AddedAction);
+            GameManager.Instance.turnLeftBtn.onClick.RemoveListener(action);
             GameManager.Instance.turnLeftBtn.onClick.Invoke();
         });
         GameManager.Instance.turnLeftBtn.onClick.AddListener(addedAction);
@@ -157,7 +159,8 @@ public class TutorialScript : MonoBehaviour
         finger.transform.position = GameManager.Instance.shootBtn.transform.position;
         ManageCharacktersMovement(false);
 
-        addedAction = new UnityAction(() =>
+        UnityAction action = null;
+        addedAction = action = new UnityAction(() =>
         {
             // Frees every enemy except the lesson target and removes the ammunition-draining
             // listeners added in Start.
@@ -175,7 +178,7 @@ public class TutorialScript : MonoBehaviour
             player.sawEnemyAction = null;
             finger.gameObject.SetActive(false);
             Analytics.SendEvent("TutorialPhase3Finish", GAProgressionStatus.Complete, true);
-            GameManager.Instance.shootBtn.onClick.RemoveListener(instance.AddedAction);
+            GameManager.Instance.shootBtn.onClick.RemoveListener(action);
             // Once this pref is stored, the next Awake leaves tutorial mode off.
             PlayerPrefs.SetInt("TutorialCompleted", 1);
         });

@@ -218,8 +218,8 @@ public class UpperPanelScript : MonoBehaviour
     }
     private void Update()
     {
-        // Eases the bar toward exp / needExp. The speed scales with addProgressDelay, so a smaller
-        // delay also slows this easing.
-        progressBar.fillAmount = Mathf.Lerp(progressBar.fillAmount, exp / needExp, Time.deltaTime*1000*addProgressDelay);
+        // Eases the bar toward exp / needExp, closing the gap in about addProgressDelay, the pace
+        // at which points are added; a delay under one frame makes it follow at once.
+        progressBar.fillAmount = Mathf.Lerp(progressBar.fillAmount, exp / needExp, Time.deltaTime/addProgressDelay);
     }
 }

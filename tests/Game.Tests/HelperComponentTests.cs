@@ -133,11 +133,11 @@ public class HelperComponentTests
             grid.constraintCount = 4;
             rect.gameObject.AddComponent<GridScalar>().minSpacing = new Vector2(10, 10);
         });
-        Near(new Vector2(220, 220), grid.cellSize);
-        Near(30, grid.spacing.x);
+        Near(new Vector2(242.5f, 242.5f), grid.cellSize);
+        Near(7.5f, grid.spacing.x);
         rect.sizeDelta = new Vector2(500, 2000);
         Engine.Step();
-        Near(new Vector2(95, 95), grid.cellSize);
+        Near(new Vector2(117.5f, 117.5f), grid.cellSize);
     }
 
     [Fact]

@@ -168,6 +168,11 @@ namespace Game.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("PlayCount"));
             Assert.True(MenuScript.instance == null);
             Assert.True(start == null);
+
+            // Back in the menu the new list replaces the kept one, object and all.
+            SceneManager.LoadScene("Menu");
+            Engine.Run(0.1f);
+            Assert.Single(Object.FindObjectsOfType<GameObject>(), g => g.name == "PlayersInGameList");
         }
 
         [Fact]
@@ -187,6 +192,7 @@ namespace Game.Tests
             Assert.Equal("Menu", Scene());
 
             UpperPanelScript upper = UpperPanelScript.instance;
+            upper.addProgressDelay = 0.000001f; // the field's default: the bar must still follow
             Engine.Step();
             Assert.True(upper.progressAnimator.GetBool("Add"));
             Assert.True(Engine.RunUntil(() => upper.newLevelPanel.gameObject.activeSelf, 0.5f));
@@ -252,10 +258,33 @@ namespace Game.Tests
             Assert.False(tutorial.finger.gameObject.activeSelf);
             Assert.Null(player.sawEnemyAction);
             Assert.Equal(0, player.Ammunition);
+            // No lesson listener is left to free held characters (e.g. one being inflated) on a later shot.
+            List<Charackter> frozen = MapGenerator.Instance.SpawnedCharackters.Where(c => !c.IsPlayer).ToList();
+            frozen.ForEach(c => c.IsCanMove = false);
+            player.Ammunition = 1;
+            Engine.Step();
+            Assert.True(Btn("Shoot").Click());
+            Assert.All(frozen, c => Assert.False(c.isCanMove));
 
             Rerun("Level");
             Assert.False(TutorialScript.instance.isTutorial);
             Assert.False(TutorialScript.instance.tutorialText.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void Tutorial_AShootingLessonDuringATurnLesson_LeavesEachTapOneShot()
+        {
+            Play.Start("Level", 8);
+            TutorialScript tutorial = TutorialScript.instance;
+            GameManager gm = GameManager.Instance;
+            Assert.True(Engine.RunUntil(() => tutorial.finger.gameObject.activeSelf, 20));
+            Button right = tutorial.finger.position == gm.turnLeftBtn.transform.position ? gm.turnLeftBtn : gm.turnRightBtn;
+            // The player, holding a barrel, sees a far enemy while the turn lesson waits.
+            tutorial.KillLesson(MapGenerator.Instance.SpawnedCharackters.First(c => !c.IsPlayer));
+            Assert.True(right.Click());
+            Engine.Step();
+            Assert.True(Btn("Shoot").Click());
+            Assert.Equal(1, PlayerPrefs.GetInt("TutorialCompleted"));
         }
 
         [Fact]
