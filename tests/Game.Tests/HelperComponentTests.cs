@@ -1,4 +1,4 @@
-// Issue #8: the camera, layout and small helper components, in the example's scenes or a small scene of their own.
+// The camera, layout and small helper components, in the example's scenes or a small scene of their own.
 using System;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// The leaderboard's jobs (issue #7) through the game's own code, against the server's stand-in on 127.0.0.1.
+// The leaderboard's jobs through the game's own code, against the server's stand-in on 127.0.0.1.
 using System;
 using System.Collections.Generic;
 using System.IO;

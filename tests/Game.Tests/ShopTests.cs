@@ -11,7 +11,7 @@ using Sent = UnityEngine.Analytics.Analytics;
 
 namespace Game.Tests
 {
-    /// <summary>The menu's side jobs (issue #6): shop, purchases, ads, analytics, sound, options, language, tips.</summary>
+    /// <summary>The menu's side jobs: shop, purchases, ads, analytics, sound, options, language, tips.</summary>
     public class ShopTests
     {
         static Button Btn(string name) { return Play.Find<Button>(name); }
