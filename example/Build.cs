@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 namespace Example
 {
-    public static class B
+    public static class Builder
     {
         public static GameObject Go(string name, Transform parent = null, int layer = 0)
         {

@@ -11,38 +11,38 @@ namespace Example
     {
         public static void Build()
         {
-            Camera cam = B.Add<Camera>("Main Camera", null);
+            Camera cam = Builder.Add<Camera>("Main Camera", null);
             cam.tag = "MainCamera";
             cam.transform.position = new Vector3(0, 0, -10);
-            Canvas canvas = B.Canvas("Canvas");
+            Canvas canvas = Builder.Canvas("Canvas");
             FirstScene first = canvas.gameObject.AddComponent<FirstScene>();
 
-            RectTransform main = B.Ui("pnlMain", canvas.transform);
+            RectTransform main = Builder.Ui("pnlMain", canvas.transform);
             first.pnlMain = main.gameObject;
             LeaderBoard board = Board(main);
             MenuScene.Button("Play", main, "Play").OnClick(first, "Play");
             // Beside Play, which waits for opponents first: the menu at once.
-            OnButtonLoadScene menu = B.Button("Menu", main, "Menu").gameObject.AddComponent<OnButtonLoadScene>();
+            OnButtonLoadScene menu = Builder.Button("Menu", main, "Menu").gameObject.AddComponent<OnButtonLoadScene>();
             menu.levelName = "Menu";
             menu.GetComponent<Button>().OnClick(menu, "LoadLevel");
             // A scene wires a public call with its argument: taps that add to the player's score and set it.
-            B.Button("AddScore", main, "+10").OnClick(board, "AddScore", 10);
-            B.Button("SetScore", main, "=100").OnClick(board, "SetScore", 100);
+            Builder.Button("AddScore", main, "+10").OnClick(board, "AddScore", 10);
+            Builder.Button("SetScore", main, "=100").OnClick(board, "SetScore", 100);
 
-            RectTransform bestsRect = B.Ui("pnlBests", canvas.transform);
+            RectTransform bestsRect = Builder.Ui("pnlBests", canvas.transform);
             first.pnlBests = bestsRect.gameObject;
             BestPlayers bests = bestsRect.gameObject.AddComponent<BestPlayers>();
-            bests.parent = B.Ui("Places", bestsRect).gameObject;
+            bests.parent = Builder.Ui("Places", bestsRect).gameObject;
             bests.places = new Text[bests.countPlaces];
-            for (int i = 0; i < bests.places.Length; i++) bests.places[i] = B.Text("Place" + (i + 1), bests.parent.transform);
-            bests.yourPlace = B.Text("YourPlace", bestsRect);
-            B.Button("Hide", bestsRect, "Hide").OnClick(bests, "Hide");
-            B.Button("Bests", main, "Bests").OnClick(first.pnlBests, "SetActive", true);
+            for (int i = 0; i < bests.places.Length; i++) bests.places[i] = Builder.Text("Place" + (i + 1), bests.parent.transform);
+            bests.yourPlace = Builder.Text("YourPlace", bestsRect);
+            Builder.Button("Hide", bestsRect, "Hide").OnClick(bests, "Hide");
+            Builder.Button("Bests", main, "Bests").OnClick(first.pnlBests, "SetActive", true);
             bestsRect.gameObject.SetActive(false);
 
-            RectTransform loading = B.Ui("pnlLoading", canvas.transform);
+            RectTransform loading = Builder.Ui("pnlLoading", canvas.transform);
             first.pnlLoading = loading.gameObject;
-            first.lblSearching = B.Text("lblSearching", loading);
+            first.lblSearching = Builder.Text("lblSearching", loading);
             loading.gameObject.SetActive(false);
         }
 
@@ -50,18 +50,18 @@ namespace Example
         /// LeaderBoard with its NickDB, which outlives the scene.</summary>
         public static LeaderBoard Board(Transform parent)
         {
-            RectTransform nickRect = B.Ui("Nick", parent);
+            RectTransform nickRect = Builder.Ui("Nick", parent);
             InputField nickField = nickRect.gameObject.AddComponent<InputField>();
-            nickField.textComponent = B.Text("Nickname", nickRect);
+            nickField.textComponent = Builder.Text("Nickname", nickRect);
             NickInputField nick = nickRect.gameObject.AddComponent<NickInputField>();
             nick.inpField = nickField;
             nick.maxChars = 12;
-            nick.lblCaution = B.Text("NickLimit", nickRect);
-            LeaderBoard board = B.Add<LeaderBoard>("LeaderBoard", null);
+            nick.lblCaution = Builder.Text("NickLimit", nickRect);
+            LeaderBoard board = Builder.Add<LeaderBoard>("LeaderBoard", null);
             board.nickDB = board.gameObject.AddComponent<NickDB>();
             board.nickDB.db = new TextAsset(Host.DataFile("NickDB/nicks.txt"));
             board.nick = nick;
-            board.lblCaution = B.Text("NickCaution", parent);
+            board.lblCaution = Builder.Text("NickCaution", parent);
             nick.validator = board.gameObject;
             return board;
         }

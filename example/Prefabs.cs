@@ -29,43 +29,43 @@ namespace Example
             foreach (string n in new[] { "bush", "stone", "tree" })
                 Roads.backObjesct.Add(new BackObject { sp = UnityEngine.Sprite.Blank(n, 1, 1), maxRotationAngle = 180 });
 
-            Road = B.Sprite("Road", root, Cell, Cell).gameObject;
+            Road = Builder.Sprite("Road", root, Cell, Cell).gameObject;
             Road.GetComponent<SpriteRenderer>().size = new Vector2(Cell, Cell);
-            Back = B.Sprite("Back", root, Cell, Cell, -10).gameObject;
-            BackObject = B.Sprite("BackObject", root, 1, 1, -5).gameObject;
+            Back = Builder.Sprite("Back", root, Cell, Cell, -10).gameObject;
+            BackObject = Builder.Sprite("BackObject", root, 1, 1, -5).gameObject;
 
             Character = BuildCharacter(root);
             BulletsBox = BuildLootbox(root, "BulletsBox", LootboxScript.LootBoxType.Bullets, 1, "GiveBarrel");
             BoostersBox = BuildLootbox(root, "BoostersBox", LootboxScript.LootBoxType.Boosters, 0.5f, "GiveRandomBonus");
 
-            Trap = B.Sprite("Trap", root, 1, 1, 1).gameObject;
+            Trap = Builder.Sprite("Trap", root, 1, 1, 1).gameObject;
             Trap.layer = Host.ItemLayer;
             Trap.AddComponent<CircleCollider2D>().isTrigger = true;
             Trap.GetComponent<CircleCollider2D>().radius = 0.4f;
             TrapScript trap = Trap.AddComponent<TrapScript>();
-            trap.closeSound = B.Sound("trapClose");
+            trap.closeSound = Builder.Sound("trapClose");
             trap.debuffSprite = UnityEngine.Sprite.Blank("trapped");
             trap.preStartWait = 1;
             trap.activatedTime = 3;
-            B.Animator(Trap, "Trap", B.Clip("Action", 0.3f, false, (0.3f, "Trap")), B.Clip("Remove", 0.3f, false, (0.3f, "DestroyTrap")));
+            Builder.Animator(Trap, "Trap", Builder.Clip("Action", 0.3f, false, (0.3f, "Trap")), Builder.Clip("Remove", 0.3f, false, (0.3f, "DestroyTrap")));
 
-            Dumper = B.Sprite("Spring", root, 1, 0.5f, 1).gameObject;
+            Dumper = Builder.Sprite("Spring", root, 1, 0.5f, 1).gameObject;
             Dumper.layer = Host.ItemLayer;
             BoxCollider2D box = Dumper.AddComponent<BoxCollider2D>();
             box.isTrigger = true;
             box.size = new Vector2(Cell * 0.8f, 0.4f);
             DumperScript dumper = Dumper.AddComponent<DumperScript>();
-            dumper.dumpSound = B.Sound("spring");
+            dumper.dumpSound = Builder.Sound("spring");
             dumper.rotateCharSpeed = 720;
-            B.Animator(Dumper, "Spring", B.Clip("Dump", 0.2f, false, (0.1f, "Dump")));
+            Builder.Animator(Dumper, "Spring", Builder.Clip("Dump", 0.2f, false, (0.1f, "Dump")));
 
             Bubble = BuildCoin(root, "Bubble");
             Coin = BuildCoin(root, "Coin");
 
-            RectTransform row = B.Ui("ActiveBonus", root);
+            RectTransform row = Builder.Ui("ActiveBonus", root);
             ActiveBonus = row.gameObject.AddComponent<ActiveBonusUIScript>();
-            ActiveBonus.icon = B.Image("Icon", row);
-            ActiveBonus.progressBarFilled = B.Image("Bar", row);
+            ActiveBonus.icon = Builder.Image("Icon", row);
+            ActiveBonus.progressBarFilled = Builder.Image("Bar", row);
             ActiveBonus.progressBarFilled.type = Image.Type.Filled;
 
             Ranks = new Rank[4];
@@ -80,7 +80,7 @@ namespace Example
 
         static GameObject BuildCharacter(Transform root)
         {
-            GameObject c = B.Go("Character", root, Host.CharLayer);
+            GameObject c = Builder.Go("Character", root, Host.CharLayer);
             c.AddComponent<Rigidbody2D>();
             CircleCollider2D coll = c.AddComponent<CircleCollider2D>();
             coll.radius = 0.4f;
@@ -89,43 +89,43 @@ namespace Example
             ScinItem scin = c.GetComponent<ScinItem>();
             HoseController hose = c.GetComponent<HoseController>();
             Trooper trooper = c.AddComponent<Trooper>();
-            B.Animator(c, "Character",
-                B.Clip("Move", 0.5f, true),
-                B.Clip("Blowing", 0.4f, true, (0.2f, "CreateBubble")),
-                B.Clip("Death", 0.5f, false, (0.5f, "DestroyCharackter")),
-                B.Clip("Teleport", 0.4f, false, (0.4f, "FinishTeleport")),
-                B.Clip("Parashoot", 0.5f, true),
-                B.Clip("CloseParashoot", 0.3f));
+            Builder.Animator(c, "Character",
+                Builder.Clip("Move", 0.5f, true),
+                Builder.Clip("Blowing", 0.4f, true, (0.2f, "CreateBubble")),
+                Builder.Clip("Death", 0.5f, false, (0.5f, "DestroyCharackter")),
+                Builder.Clip("Teleport", 0.4f, false, (0.4f, "FinishTeleport")),
+                Builder.Clip("Parashoot", 0.5f, true),
+                Builder.Clip("CloseParashoot", 0.3f));
 
-            scin.head = B.Sprite("Head", c.transform, 0.6f, 0.6f, 4);
-            scin.body = B.Sprite("Body", c.transform, 0.8f, 0.8f, 3);
-            scin.leftLeg = B.Sprite("LeftLeg", c.transform, 0.2f, 0.4f, 2);
-            scin.rightLeg = B.Sprite("RightLeg", c.transform, 0.2f, 0.4f, 2);
+            scin.head = Builder.Sprite("Head", c.transform, 0.6f, 0.6f, 4);
+            scin.body = Builder.Sprite("Body", c.transform, 0.8f, 0.8f, 3);
+            scin.leftLeg = Builder.Sprite("LeftLeg", c.transform, 0.2f, 0.4f, 2);
+            scin.rightLeg = Builder.Sprite("RightLeg", c.transform, 0.2f, 0.4f, 2);
             scin.needToHide = new List<Transform> { scin.head.transform, scin.body.transform, scin.leftLeg.transform, scin.rightLeg.transform };
-            ch.blowingSprite = B.Sprite("Blowing", c.transform, 1.2f, 1.2f, 5);
+            ch.blowingSprite = Builder.Sprite("Blowing", c.transform, 1.2f, 1.2f, 5);
             // The blob shadow: ShadowScript, on an object of its own, detaches at start and keeps its blob on the far
             // side from the level's light, shown while the body is.
-            ShadowScript shadow = B.Add<ShadowScript>("Shadow", c.transform);
-            shadow.shadowBlob = B.Sprite("Blob", shadow.transform, 0.8f, 0.8f, 1);
+            ShadowScript shadow = Builder.Add<ShadowScript>("Shadow", c.transform);
+            shadow.shadowBlob = Builder.Sprite("Blob", shadow.transform, 0.8f, 0.8f, 1);
             shadow.source = c.transform;
             shadow.colorSource = scin.body;
 
-            GunScript gun = B.Add<GunScript>("Gun", c.transform);
+            GunScript gun = Builder.Add<GunScript>("Gun", c.transform);
             gun.transform.localPosition = new Vector3(0, 0.4f, 0);
             gun.hose = hose;
-            gun.shootCurve = B.Curve(0, 0, 0.5f, -0.1f, 1, 0);
+            gun.shootCurve = Builder.Curve(0, 0, 0.5f, -0.1f, 1, 0);
             ch.gun = gun;
-            hose.muzzle = B.Go("Muzzle", gun.transform, new Vector3(0, 0.2f, 0)).transform;
-            hose.hoseStart = B.Go("HoseStart", gun.transform).transform;
-            GameObject end = B.Go("HoseEnd", gun.transform, Host.HoseLayer);
+            hose.muzzle = Builder.Go("Muzzle", gun.transform, new Vector3(0, 0.2f, 0)).transform;
+            hose.hoseStart = Builder.Go("HoseStart", gun.transform).transform;
+            GameObject end = Builder.Go("HoseEnd", gun.transform, Host.HoseLayer);
             end.transform.localPosition = new Vector3(0, 0.2f, 0);
-            B.Go("Tip", end.transform, new Vector3(0, 0.2f, 0));
+            Builder.Go("Tip", end.transform, new Vector3(0, 0.2f, 0));
             CircleCollider2D endColl = end.AddComponent<CircleCollider2D>();
             endColl.isTrigger = true;
             endColl.radius = 0.3f;
             end.AddComponent<HoseEndScript>().hose = hose;
             hose.hoseEnd = end.transform;
-            hose.rend = B.Add<LineRenderer>("Hose", c.transform);
+            hose.rend = Builder.Add<LineRenderer>("Hose", c.transform);
             hose.hoseLength = 7;
             hose.horseFlyingSpeed = 14;
             hose.horseReturnSpeed = 20;
@@ -133,84 +133,84 @@ namespace Example
             hose.lineCatchDistance = 2;
             hose.pointDistanse = 0.5f;
             hose.bubbleSpeed = 1.5f;
-            hose.endsAmountCurve = B.Curve(0, 1, 1, 1);
-            hose.startBlowingSound = B.Sound("suck");
-            hose.blowSound = B.Sound("blow");
-            hose.newBubbleSound = B.Sound("bubble");
-            hose.shootSound = B.Sound("shoot");
+            hose.endsAmountCurve = Builder.Curve(0, 1, 1, 1);
+            hose.startBlowingSound = Builder.Sound("suck");
+            hose.blowSound = Builder.Sound("blow");
+            hose.newBubbleSound = Builder.Sound("bubble");
+            hose.shootSound = Builder.Sound("shoot");
 
             ch.moveSpeed = 4;
             ch.lerpSpeed = 8;
             ch.selfRotationSpeed = 540;
             ch.reactionSpeed = new Vector2(200, 600);
             ch.ammunitionSize = 3;
-            ch.jumpCurve = B.Curve(0, 1, 0.5f, 1.6f, 1, 1);
-            ch.explosionSound = B.Sound("explosion");
-            ch.bubbleSound = B.Sound("pop");
-            ch.shieldObj = B.Animator(B.Off(B.Sprite("Shield", c.transform, 1.4f, 1.4f, 6).gameObject), "Shield", B.Clip("Close", 0.3f, false, (0.3f, "Disactivate")));
+            ch.jumpCurve = Builder.Curve(0, 1, 0.5f, 1.6f, 1, 1);
+            ch.explosionSound = Builder.Sound("explosion");
+            ch.bubbleSound = Builder.Sound("pop");
+            ch.shieldObj = Builder.Animator(Builder.Off(Builder.Sprite("Shield", c.transform, 1.4f, 1.4f, 6).gameObject), "Shield", Builder.Clip("Close", 0.3f, false, (0.3f, "Disactivate")));
             ch.shieldObj.gameObject.AddComponent<Disactivater>();
-            ch.boxObj = B.Off(B.Sprite("Box", c.transform, 1, 1, 7).gameObject);
-            ch.explosion = B.Off(B.Sprite("Explosion", c.transform, 2, 2, 8).gameObject).AddComponent<DissolveObject>();
+            ch.boxObj = Builder.Off(Builder.Sprite("Box", c.transform, 1, 1, 7).gameObject);
+            ch.explosion = Builder.Off(Builder.Sprite("Explosion", c.transform, 2, 2, 8).gameObject).AddComponent<DissolveObject>();
             ch.explosion.rend = ch.explosion.GetComponent<SpriteRenderer>();
-            ch.explosion.dissolveCurve = B.Curve(0, 1, 1, 0);
+            ch.explosion.dissolveCurve = Builder.Curve(0, 1, 1, 0);
             ch.explosion.startDissolveOnEnabled = true;
-            ch.dustFromJump = B.Add<ParticleSystem>("JumpDust", c.transform);
-            ch.moveDust = B.Add<ParticleSystem>("MoveDust", c.transform);
+            ch.dustFromJump = Builder.Add<ParticleSystem>("JumpDust", c.transform);
+            ch.moveDust = Builder.Add<ParticleSystem>("MoveDust", c.transform);
 
-            Radar radar = B.Add<Radar>("Radar", c.transform);
+            Radar radar = Builder.Add<Radar>("Radar", c.transform);
             radar.gameObject.layer = Host.RadarLayer;
             radar.GetComponent<CircleCollider2D>().isTrigger = true;
 
-            RectTransform nick = B.Ui("Nick", c.transform);
+            RectTransform nick = Builder.Ui("Nick", c.transform);
             ch.nickPanel = nick.gameObject.AddComponent<charackterGameUIpanelScript>();
-            RectTransform panel = B.Ui("Panel", nick);
-            ch.nickPanel.nameText = B.Text("Name", panel);
-            ch.nickPanel.rankImage = B.Image("Rank", panel);
+            RectTransform panel = Builder.Ui("Panel", nick);
+            ch.nickPanel.nameText = Builder.Text("Name", panel);
+            ch.nickPanel.rankImage = Builder.Image("Rank", panel);
             nick.gameObject.SetActive(false);
 
-            trooper.parashootAnimator = B.Animator(B.Sprite("Parachute", c.transform, 2, 2, 9).gameObject, "Parachute", B.Clip("Open", 0.3f));
+            trooper.parashootAnimator = Builder.Animator(Builder.Sprite("Parachute", c.transform, 2, 2, 9).gameObject, "Parachute", Builder.Clip("Open", 0.3f));
             // Of the parachutes in the air, the lower one on the screen is drawn in front.
             trooper.parashootAnimator.gameObject.AddComponent<OrderByYPos>();
-            trooper.closedParashoot = B.Off(B.Sprite("ClosedParachute", c.transform, 1, 1, 1).gameObject).AddComponent<DissolveObject>();
+            trooper.closedParashoot = Builder.Off(Builder.Sprite("ClosedParachute", c.transform, 1, 1, 1).gameObject).AddComponent<DissolveObject>();
             trooper.closedParashoot.rend = trooper.closedParashoot.GetComponent<SpriteRenderer>();
-            trooper.closedParashoot.dissolveCurve = B.Curve(0, 1, 1, 0);
-            trooper.scaleCurve = B.Curve(0, 1, 1, 1);
-            trooper.landingScaleCurve = B.Curve(0, 2, 1, 1);
+            trooper.closedParashoot.dissolveCurve = Builder.Curve(0, 1, 1, 0);
+            trooper.scaleCurve = Builder.Curve(0, 1, 1, 1);
+            trooper.landingScaleCurve = Builder.Curve(0, 2, 1, 1);
             trooper.landingVector = new Vector3(0, 6, 0);
-            trooper.landingSound = B.Sound("landing");
+            trooper.landingSound = Builder.Sound("landing");
             return c;
         }
 
         static LootboxScript BuildLootbox(Transform root, string name, LootboxScript.LootBoxType type, float chance, string give)
         {
-            GameObject g = B.Sprite(name, root, 1, 1, 1).gameObject;
+            GameObject g = Builder.Sprite(name, root, 1, 1, 1).gameObject;
             g.layer = Host.ItemLayer;
             // A crate: its trigger box follows the crate's sprite.
             g.AddComponent<ColliderToSprite>().GetComponent<BoxCollider2D>().isTrigger = true;
             LootboxScript box = g.AddComponent<LootboxScript>();
             box.type = type;
             box.appearChance = chance;
-            box.getSound = B.Sound("boxOpen");
-            Animator a = B.Animator(g, name, B.Clip("Appear", 0.5f, false, (0.5f, "MakeCanGet")), B.Clip("Open", 0.4f, false, (0.2f, give), (0.4f, "DestroyLootBox")));
+            box.getSound = Builder.Sound("boxOpen");
+            Animator a = Builder.Animator(g, name, Builder.Clip("Appear", 0.5f, false, (0.5f, "MakeCanGet")), Builder.Clip("Open", 0.4f, false, (0.2f, give), (0.4f, "DestroyLootBox")));
             a.runtimeAnimatorController.defaultClip = "Appear";
             return box;
         }
 
         static Coin BuildCoin(Transform root, string name)
         {
-            RectTransform r = B.Ui(name, root);
-            B.Image("Image", r);
+            RectTransform r = Builder.Ui(name, root);
+            Builder.Image("Image", r);
             Coin coin = r.gameObject.AddComponent<Coin>();
-            coin.moveCurve = B.Curve(0, 0, 0.5f, 1, 1, 0);
-            coin.colorCurve = B.Curve(0, 1, 1, 1);
+            coin.moveCurve = Builder.Curve(0, 0, 0.5f, 1, 1, 0);
+            coin.colorCurve = Builder.Curve(0, 1, 1, 1);
             coin.speed = 5;
             return coin;
         }
 
         static void Booster<T>(Transform root, string name, int cost, System.Action<T> set) where T : BonusScript
         {
-            RectTransform r = B.Ui(name, root);
-            B.Image("Icon", r, UnityEngine.Sprite.Blank(name));
+            RectTransform r = Builder.Ui(name, root);
+            Builder.Image("Icon", r, UnityEngine.Sprite.Blank(name));
             T booster = r.gameObject.AddComponent<T>();
             booster.bonusName = name;
             booster.desc = name + "Desc";
@@ -253,7 +253,7 @@ namespace Example
         {
             foreach (LangCode code in System.Enum.GetValues(typeof(LangCode)))
             {
-                Localization loc = B.Add<Localization>(code.ToString(), root);
+                Localization loc = Builder.Add<Localization>(code.ToString(), root);
                 loc.langCode = code;
                 loc.asset = new TextAsset(Host.DataFile("Localization/" + code + ".txt"));
                 Resources.Register("Localization/" + code, loc.gameObject);

@@ -302,7 +302,7 @@ namespace Game.Tests
             Charackter bot = Map.SpawnedCharackters.First(c => !c.IsPlayer);
             foreach (Charackter c in Map.SpawnedCharackters) if (c != bot) c.gameObject.SetActive(false);
             // Something that is no character sets the spring off first.
-            GameObject stone = Example.B.Go("Stone", null, Example.Host.CharLayer);
+            GameObject stone = Example.Builder.Go("Stone", null, Example.Host.CharLayer);
             stone.AddComponent<CircleCollider2D>();
             stone.transform.position = spring.transform.position;
             Engine.Run(0.3f);

@@ -21,7 +21,7 @@ public class HelperComponentTests
 
     static Camera MainCam()
     {
-        Camera cam = B.Go("Main Camera").AddComponent<Camera>();
+        Camera cam = Builder.Go("Main Camera").AddComponent<Camera>();
         cam.tag = "MainCamera";
         cam.transform.position = new Vector3(0, 0, -10);
         return cam;
@@ -37,11 +37,11 @@ public class HelperComponentTests
         FollowCamScript follow = null; Transform p = null, k = null;
         Engine.Build(() =>
         {
-            GameObject cam = B.Go("Camera");
+            GameObject cam = Builder.Go("Camera");
             cam.AddComponent<Camera>();
             follow = cam.AddComponent<FollowCamScript>();
             follow.offset = new Vector3(0, 0, -10);
-            p = B.Go("Player").transform; k = B.Go("Killer").transform;
+            p = Builder.Go("Player").transform; k = Builder.Go("Killer").transform;
         });
         player = p; killer = k;
         return follow;
@@ -83,8 +83,8 @@ public class HelperComponentTests
         Engine.Build(() =>
         {
             cam = MainCam();
-            player = B.Go("Player").transform;
-            Transform floor = B.Go("Floor", null, new Vector3(0, -2, 0)).transform;
+            player = Builder.Go("Player").transform;
+            Transform floor = Builder.Go("Floor", null, new Vector3(0, -2, 0)).transform;
             CameraFollow follow = cam.gameObject.AddComponent<CameraFollow>();
             follow.followObject = player; follow.downPos = floor; follow.moveZ = false;
         });
@@ -106,7 +106,7 @@ public class HelperComponentTests
         AdaptIphoneX adapt = null; RectTransform panel = null;
         Engine.Build(() =>
         {
-            panel = B.Ui("TopPanel", null);
+            panel = Builder.Ui("TopPanel", null);
             panel.anchorMin = Vector2.zero; panel.anchorMax = Vector2.one; panel.sizeDelta = Vector2.zero;
             panel.offsetMax = new Vector2(0, -100);
             adapt = panel.gameObject.AddComponent<AdaptIphoneX>();
@@ -127,7 +127,7 @@ public class HelperComponentTests
         RectTransform rect = null; GridLayoutGroup grid = null;
         Engine.Build(() =>
         {
-            rect = B.Ui("Grid", null);
+            rect = Builder.Ui("Grid", null);
             rect.sizeDelta = new Vector2(1000, 2000);
             grid = rect.gameObject.AddComponent<GridLayoutGroup>();
             grid.constraintCount = 4;
@@ -147,8 +147,8 @@ public class HelperComponentTests
         RectTransform from = null, to = null;
         Engine.Build(() =>
         {
-            from = B.Ui("From", null);
-            to = B.Ui("To", null);
+            from = Builder.Ui("From", null);
+            to = Builder.Ui("To", null);
             to.gameObject.AddComponent<CopyRectTransform>().original = from;
         });
         from.anchorMin = new Vector2(0, 0.2f); from.anchorMax = new Vector2(1, 0.8f);
@@ -189,8 +189,8 @@ public class HelperComponentTests
         Engine.Build(() =>
         {
             MainCam();
-            a = B.Sprite("A", null); a.transform.position = new Vector3(0, -2, 0); a.gameObject.AddComponent<OrderByYPos>();
-            b = B.Sprite("B", null); b.transform.position = new Vector3(1, 2, 0); b.gameObject.AddComponent<OrderByYPos>();
+            a = Builder.Sprite("A", null); a.transform.position = new Vector3(0, -2, 0); a.gameObject.AddComponent<OrderByYPos>();
+            b = Builder.Sprite("B", null); b.transform.position = new Vector3(1, 2, 0); b.gameObject.AddComponent<OrderByYPos>();
         });
         Engine.Step();
         Assert.True(a.sortingOrder > b.sortingOrder);
@@ -230,7 +230,7 @@ public class HelperComponentTests
         BorderCollider border = null;
         Engine.Build(() =>
         {
-            SpriteRenderer field = B.Sprite("Field", null, 8, 6);
+            SpriteRenderer field = Builder.Sprite("Field", null, 8, 6);
             field.gameObject.AddComponent<BoxCollider2D>();
             border = field.gameObject.AddComponent<BorderCollider>();
         });
@@ -252,7 +252,7 @@ public class HelperComponentTests
         SpriteRenderer crate = null;
         Engine.Build(() =>
         {
-            crate = B.Sprite("Crate", null, 2, 1);
+            crate = Builder.Sprite("Crate", null, 2, 1);
             crate.transform.localScale = new Vector3(2, 2, 1);
             crate.gameObject.AddComponent<ColliderToSprite>();
         });
@@ -267,10 +267,10 @@ public class HelperComponentTests
         Transform part = null, a = null, b = null;
         Engine.Build(() =>
         {
-            part = B.Go("Part", null, new Vector3(1, 1, 0)).transform;
-            B.Go("Empty", part); // a first child without a renderer seeds nothing
-            a = B.Sprite("A", part, 2, 2).transform; a.position = new Vector3(2, 1, 0);
-            b = B.Sprite("B", part, 2, 2).transform; b.position = new Vector3(6, 3, 0);
+            part = Builder.Go("Part", null, new Vector3(1, 1, 0)).transform;
+            Builder.Go("Empty", part); // a first child without a renderer seeds nothing
+            a = Builder.Sprite("A", part, 2, 2).transform; a.position = new Vector3(2, 1, 0);
+            b = Builder.Sprite("B", part, 2, 2).transform; b.position = new Vector3(6, 3, 0);
             part.gameObject.AddComponent<FindBoundsOfLevelPart>();
         });
         part.GetComponent<FindBoundsOfLevelPart>().FindBounds();
@@ -291,10 +291,10 @@ public class HelperComponentTests
         SpriteRenderer boom = null;
         Engine.Build(() =>
         {
-            boom = B.Sprite("Explosion", null);
+            boom = Builder.Sprite("Explosion", null);
             DissolveObject dissolve = boom.gameObject.AddComponent<DissolveObject>();
-            dissolve.rend = boom; dissolve.dissolveCurve = B.Curve(0, 1, 1, 0); dissolve.startDissolveOnEnabled = true;
-            B.Off(boom.gameObject);
+            dissolve.rend = boom; dissolve.dissolveCurve = Builder.Curve(0, 1, 1, 0); dissolve.startDissolveOnEnabled = true;
+            Builder.Off(boom.gameObject);
         });
         boom.gameObject.SetActive(true);
         Engine.Run(0.5f);
@@ -310,9 +310,9 @@ public class HelperComponentTests
         FlashLight flash = null;
         Engine.Build(() =>
         {
-            flash = B.Ui("Flash", null).gameObject.AddComponent<FlashLight>();
+            flash = Builder.Ui("Flash", null).gameObject.AddComponent<FlashLight>();
             flash.whiteImage = flash.GetComponent<Image>(); flash.whiteImage.enabled = false;
-            flash.curve = B.Curve(0, 0, 0.5f, 1, 1, 0); flash.activeModeOnFinish = false;
+            flash.curve = Builder.Curve(0, 0, 0.5f, 1, 1, 0); flash.activeModeOnFinish = false;
         });
         flash.StartCurve();
         Engine.Run(0.5f);
@@ -329,9 +329,9 @@ public class HelperComponentTests
         GameObject shield = null;
         Engine.Build(() =>
         {
-            shield = B.Go("Shield");
+            shield = Builder.Go("Shield");
             shield.AddComponent<Disactivater>();
-            B.Animator(shield, "Shield", B.Clip("Close", 0.3f, false, (0.3f, "Disactivate")));
+            Builder.Animator(shield, "Shield", Builder.Clip("Close", 0.3f, false, (0.3f, "Disactivate")));
         });
         shield.GetComponent<Animator>().SetTrigger("Close");
         Engine.Run(0.2f);
@@ -347,10 +347,10 @@ public class HelperComponentTests
         GameObject bus = null, coins = null;
         Engine.Build(() =>
         {
-            coins = B.Off(B.Go("Coins"));
-            bus = B.Go("Bus");
+            coins = Builder.Off(Builder.Go("Coins"));
+            bus = Builder.Go("Bus");
             bus.AddComponent<AnimationEvents>().executedEvents.AddPersistentListener(coins, "SetActive", true);
-            B.Animator(bus, "Bus", B.Clip("FlyAway", 0.5f, false, (0.4f, "Execute")));
+            Builder.Animator(bus, "Bus", Builder.Clip("FlyAway", 0.5f, false, (0.4f, "Execute")));
         });
         bus.GetComponent<Animator>().SetTrigger("FlyAway");
         Engine.Run(1);
@@ -364,10 +364,10 @@ public class HelperComponentTests
         int fired = 0; GameObject pad = null; Transform crate = null, hero = null;
         Engine.Build(() =>
         {
-            pad = B.Go("Pad"); pad.AddComponent<BoxCollider2D>();
+            pad = Builder.Go("Pad"); pad.AddComponent<BoxCollider2D>();
             pad.AddComponent<TriggerEvent>().invokeEvent.AddListener(() => fired++);
-            crate = B.Go("Crate", null, 0).transform; crate.position = new Vector3(5, 0, 0); crate.gameObject.AddComponent<BoxCollider2D>();
-            hero = B.Go("Hero", null, 8).transform; hero.position = new Vector3(-5, 0, 0); hero.gameObject.AddComponent<CircleCollider2D>();
+            crate = Builder.Go("Crate", null, 0).transform; crate.position = new Vector3(5, 0, 0); crate.gameObject.AddComponent<BoxCollider2D>();
+            hero = Builder.Go("Hero", null, 8).transform; hero.position = new Vector3(-5, 0, 0); hero.gameObject.AddComponent<CircleCollider2D>();
         });
         crate.position = Vector3.zero;
         Engine.Run(0.1f);
@@ -407,7 +407,7 @@ public class HelperComponentTests
     {
         Fresh();
         Text label = null;
-        Engine.Build(() => { label = B.Text("Version", null); label.gameObject.AddComponent<ShowVersion>(); });
+        Engine.Build(() => { label = Builder.Text("Version", null); label.gameObject.AddComponent<ShowVersion>(); });
         Engine.Step();
         Assert.Equal("Ver. " + Application.version, label.text);
     }
@@ -420,10 +420,10 @@ public class HelperComponentTests
         Button ru = null, en = null;
         Engine.Build(() =>
         {
-            ru = B.Button("VK", null);
+            ru = Builder.Button("VK", null);
             ButtonOpenURL r = ru.gameObject.AddComponent<ButtonOpenURL>();
             r.url = "https://vk.com/game"; r.onlyForLanguage = "Russian"; ru.OnClick(r, "OpenURL");
-            en = B.Button("Site", null);
+            en = Builder.Button("Site", null);
             ButtonOpenURL e = en.gameObject.AddComponent<ButtonOpenURL>();
             e.url = "https://example.com/game"; e.onlyForLanguage = "English"; en.OnClick(e, "OpenURL");
         });

@@ -37,7 +37,7 @@ public class LeaderBoardTests : IDisposable
     // The menu's leaderboard part, as the example's scenes build it: the nick field and the LeaderBoard.
     void Menu()
     {
-        Engine.Build(() => lb = LeaderBoardScene.Board(B.Go("Main").transform));
+        Engine.Build(() => lb = LeaderBoardScene.Board(Builder.Go("Main").transform));
         nick = lb.nick;
         nickDB = lb.nickDB;
         Until(() => lb.myName != "");
@@ -48,10 +48,10 @@ public class LeaderBoardTests : IDisposable
         BestPlayers bests = null;
         Engine.Build(() =>
         {
-            bests = B.Add<BestPlayers>("Bests", null);
+            bests = Builder.Add<BestPlayers>("Bests", null);
             bests.places = new Text[10];
-            for (int i = 0; i < 10; i++) bests.places[i] = B.Text("Place", bests.transform);
-            bests.yourPlace = B.Text("Yours", bests.transform);
+            for (int i = 0; i < 10; i++) bests.places[i] = Builder.Text("Place", bests.transform);
+            bests.yourPlace = Builder.Text("Yours", bests.transform);
         });
         return bests;
     }
@@ -144,7 +144,7 @@ public class LeaderBoardTests : IDisposable
         Until(() => lb.myScore == 20);
 
         PlayerPrefs.SetInt("UnreportedScore", 7);
-        Engine.Build(() => B.Add<FirstScene>("First", null));
+        Engine.Build(() => Builder.Add<FirstScene>("First", null));
         Until(() => PlayerPrefs.GetInt("UnreportedScore") == 0 && lb.myScore == 27);
     }
 
@@ -181,7 +181,7 @@ public class LeaderBoardTests : IDisposable
         Menu();
         Assert.True(nickDB.IsContain(lb.myName), lb.myName);
         Assert.Equal(lb.myName, PlayerPrefs.GetString("Nickname"));
-        Engine.Build(() => B.Add<FirstScene>("First", null));
+        Engine.Build(() => Builder.Add<FirstScene>("First", null));
 
         Search(3);
         Assert.All(found, name => Assert.False(string.IsNullOrEmpty(name)));
@@ -200,7 +200,7 @@ public class LeaderBoardTests : IDisposable
     public void GetURLEscapesArguments()
     {
         LeaderBoard board = null;
-        Engine.Build(() => board = B.Off(B.Go("LB")).AddComponent<LeaderBoard>());
+        Engine.Build(() => board = Builder.Off(Builder.Go("LB")).AddComponent<LeaderBoard>());
         LeaderBoard.url = "http://127.0.0.1:1/lb.php?action=";
         Assert.Equal("http://127.0.0.1:1/lb.php?action=top10&game=Test", board.GetURL("top10"));
         Assert.Equal("http://127.0.0.1:1/lb.php?action=change_name&game=Test&old_name=Ann%20Lee%26x%3D1&new_name=%D0%AF%2B%3F%23",
