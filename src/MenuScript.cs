@@ -73,11 +73,11 @@ public class MenuScript : MonoBehaviour
 
     void Start()
     {
-        int coundGame = PlayerPrefs.GetInt("PlayCountForSession", 0);
+        int countGame = PlayerPrefs.GetInt("PlayCountForSession", 0);
 
         // Ads fire on every gamesCountForAds-th game of the session, e.g. with 3 on games 3, 6 and
         // 9, never at zero, or whenever an earlier ad is still owed.
-        if ((coundGame % gamesCountForAds == 0 && coundGame > 0) || PlayerPrefs.GetInt("NeedToShowAds", 0) == 1)
+        if ((countGame % gamesCountForAds == 0 && countGame > 0) || PlayerPrefs.GetInt("NeedToShowAds", 0) == 1)
         {
             // Mark the ad as owed first, so a skipped show carries over to the next menu visit.
             PlayerPrefs.SetInt("NeedToShowAds", 1);
@@ -138,9 +138,9 @@ public class MenuScript : MonoBehaviour
         AudioManager.instance.PlaySound(connectPlayerSound);
         // Each connected player adds a row and is registered in PlayersInGameList, so the counter
         // text and the list stay in step.
-        playerUIPanel uiIPanel = Instantiate(connectedPlayerPrefab, connectedPlayersContainer);
-        uiIPanel.Create(count.ToString(), name, ScinManager.Instance.FindScinByName(scinSet).head, ScinManager.Instance.GetRankSprite(level));
-        uiIPanel.levelText.text = level.ToString();
+        playerUIPanel uiPanel = Instantiate(connectedPlayerPrefab, connectedPlayersContainer);
+        uiPanel.Create(count.ToString(), name, ScinManager.Instance.FindScinByName(scinSet).head, ScinManager.Instance.GetRankSprite(level));
+        uiPanel.levelText.text = level.ToString();
         connectedText.text = connectedPlayersContainer.childCount.ToString() + "/" + searchPlayersNumber;
         StartCoroutine(BaseHelpScript.ForceScrollScrollRectDown(connectedPlayersScrollRect));
         PlayersInGameList.instance.AddPlayer(new Player(name, scinSet, level));
