@@ -236,7 +236,6 @@ public class MenuScript : MonoBehaviour
         // One slot is taken by the local player, so only searchPlayersNumber - 1 others are
         // searched for.
         Coroutine playerSearching = LeaderBoard.instance.SearchOtherPlayers(searchPlayersNumber - 1, PlayerFound, searchDelayRange);
-        float delay = 0;
         while (async.progress <= 0.89f)
         {
             yield return null;
