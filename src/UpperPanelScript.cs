@@ -143,8 +143,8 @@ public class UpperPanelScript : MonoBehaviour
             yield return new WaitForSeconds(addProgressDelay);
             giveExp--;
             exp++;
-            float normilizedExp = exp / needExp;
-            if (normilizedExp >= 1)
+            float normalizedExp = exp / needExp;
+            if (normalizedExp >= 1)
             {
                 playerLevel += 1;
                 PlayerPrefs.SetInt("PlayerLevel", playerLevel);
@@ -153,7 +153,7 @@ public class UpperPanelScript : MonoBehaviour
                 // The coin reward is indexed by the rank of the new shown level.
                 GiveCoinsFromMiddle(coinsForRanks[ScinManager.Instance.GetRank(playerLevel+1)]);
                 
-                normilizedExp = 0;
+                normalizedExp = 0;
                 exp = 0;
                 progressBar.fillAmount = 0;
                 needExp = playerLevel < expForLevel.Count ? expForLevel[playerLevel] : expForLevel[expForLevel.Count-1];
