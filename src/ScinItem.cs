@@ -92,8 +92,8 @@ public class ScinItem : MonoBehaviour
     [ContextMenu("SetRandomScin")]
     public void SetRandomScin()
     {
-        ScinSet scinSets = ScinManager.Instance.GetRandomScin();
-        if (scinSets != null) SetScin(scinSets);        
+        ScinSet randomScin = ScinManager.Instance.GetRandomScin();
+        if (randomScin != null) SetScin(randomScin);        
     }
 
     public void SetPlayerScin()
