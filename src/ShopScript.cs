@@ -49,7 +49,7 @@ public class ShopScript : MonoBehaviour {
     public void ClickButton(Button btn) {
         for (int i = 0; i < buttons.Length; i++) {
             // The clicked button is drawn white and every other one in inactiveColor.
-            buttons[i].targetGraphic.color = (btn.transform != buttons[i].transform) ? inactiveColor : new Color(1, 1, 1, 1);
+            buttons[i].targetGraphic.color = (btn.transform != buttons[i].transform) ? inactiveColor : Color.white;
         }
     }
     public GridScalar IapsSaleContainer;
