@@ -199,14 +199,14 @@ public class TutorialScript : MonoBehaviour
             KillLesson(enemy);
         }
     }
-    public void ManageCharacktersMovement(bool mode)
+    public void ManageCharacktersMovement(bool canMove)
     {
         List<Charackter> charackters = MapGenerator.Instance.SpawnedCharackters;
         for(int i=0;i<charackters.Count;i++)
         {
             if (charackters[i] != null)
             {
-                charackters[i].isCanMove = mode;
+                charackters[i].isCanMove = canMove;
             }
         }
     }
