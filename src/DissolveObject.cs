@@ -40,8 +40,8 @@ public class DissolveObject : MonoBehaviour
         while (timer < dissolveTime)
         {
             timer += Time.deltaTime;
-            float normilizedTime = timer / dissolveTime;
-            rend.color = new Color(rend.color.r, rend.color.g, rend.color.b, dissolveCurve.Evaluate(normilizedTime));
+            float normalizedTime = timer / dissolveTime;
+            rend.color = new Color(rend.color.r, rend.color.g, rend.color.b, dissolveCurve.Evaluate(normalizedTime));
 
             yield return null;
         }

@@ -19,8 +19,8 @@ public class FlashLight : MonoBehaviour
         whiteImage.enabled = true;
         while (timer < flashTime)
         {
-            float normilizedTime = timer / flashTime;
-            whiteImage.color = new Color(1, 1, 1, curve.Evaluate(normilizedTime));
+            float normalizedTime = timer / flashTime;
+            whiteImage.color = new Color(1, 1, 1, curve.Evaluate(normalizedTime));
 
             timer += Time.deltaTime;
             yield return null;
