@@ -13,13 +13,13 @@ public class FindBoundsOfLevelPart : MonoBehaviour
     }
 
     /// <summary>
-    /// pointTopLeft holds max y and min x, pointRigthBot holds min y and max x. Each child's first
+    /// pointTopLeft holds max y and min x, pointRightBot holds min y and max x. Each child's first
     /// Renderer in its own hierarchy is used; children without one are skipped.
     /// </summary>
     public void FindBounds()
     {
         Vector2 pointTopLeft = Vector2.zero;
-        Vector2 pointRigthBot = Vector2.zero;
+        Vector2 pointRightBot = Vector2.zero;
         bool isFirst = true;
 
         Debug.Log(transform.childCount);
@@ -38,18 +38,18 @@ public class FindBoundsOfLevelPart : MonoBehaviour
             {
                 pointTopLeft.y = rend.bounds.max.y;
             }
-            if (rend.bounds.min.y < pointRigthBot.y || isFirst)
+            if (rend.bounds.min.y < pointRightBot.y || isFirst)
             {
-                pointRigthBot.y = rend.bounds.min.y;
+                pointRightBot.y = rend.bounds.min.y;
             }
 
             if (rend.bounds.min.x < pointTopLeft.x || isFirst)
             {
                 pointTopLeft.x = rend.bounds.min.x;
             }
-            if (rend.bounds.max.x > pointRigthBot.x || isFirst)
+            if (rend.bounds.max.x > pointRightBot.x || isFirst)
             {
-                pointRigthBot.x = rend.bounds.max.x;
+                pointRightBot.x = rend.bounds.max.x;
             }
             isFirst = false;
         }
@@ -60,10 +60,10 @@ public class FindBoundsOfLevelPart : MonoBehaviour
         }
 
         
-        Vector2 pointCenter = (pointTopLeft + pointRigthBot) / 2;
+        Vector2 pointCenter = (pointTopLeft + pointRightBot) / 2;
         // Width is already positive from the min/max choice; height takes Abs. Both are world sizes,
         // taken into the collider's local units by the part's scale.
-        coll.size = new Vector3((pointRigthBot.x - pointTopLeft.x) / transform.lossyScale.x, Mathf.Abs(pointRigthBot.y - pointTopLeft.y) / transform.lossyScale.y);
+        coll.size = new Vector3((pointRightBot.x - pointTopLeft.x) / transform.lossyScale.x, Mathf.Abs(pointRightBot.y - pointTopLeft.y) / transform.lossyScale.y);
         Debug.DrawLine(transform.position, pointCenter, Color.red);
 
 
