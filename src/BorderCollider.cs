@@ -28,28 +28,28 @@ public class BorderCollider : MonoBehaviour
         // Points come from rend.bounds, the sprite's axis-aligned world-space box, taken into this
         // object's local space as edge points are; each edge is a two-point segment along one side.
         vUp = gameObject.AddComponent<EdgeCollider2D>(); //createe each collider with preset
-        Vector2[] vUpArray = new Vector2[2];
-        vUpArray[0] = transform.InverseTransformPoint(new Vector2(rend.bounds.min.x, rend.bounds.max.y));
-        vUpArray[1] = transform.InverseTransformPoint(new Vector2(rend.bounds.max.x, rend.bounds.max.y));
-        vUp.points = vUpArray;
+        Vector2[] edgePoints = new Vector2[2];
+        edgePoints[0] = transform.InverseTransformPoint(new Vector2(rend.bounds.min.x, rend.bounds.max.y));
+        edgePoints[1] = transform.InverseTransformPoint(new Vector2(rend.bounds.max.x, rend.bounds.max.y));
+        vUp.points = edgePoints;
 
         vDown = gameObject.AddComponent<EdgeCollider2D>();//createe each collider with preset
-        vUpArray = new Vector2[2];
-        vUpArray[0] = transform.InverseTransformPoint(new Vector2(rend.bounds.min.x, rend.bounds.min.y));
-        vUpArray[1] = transform.InverseTransformPoint(new Vector2(rend.bounds.max.x, rend.bounds.min.y));
-        vDown.points = vUpArray;
+        edgePoints = new Vector2[2];
+        edgePoints[0] = transform.InverseTransformPoint(new Vector2(rend.bounds.min.x, rend.bounds.min.y));
+        edgePoints[1] = transform.InverseTransformPoint(new Vector2(rend.bounds.max.x, rend.bounds.min.y));
+        vDown.points = edgePoints;
 
         vLeft = gameObject.AddComponent<EdgeCollider2D>();//createe each collider with preset
-        vUpArray = new Vector2[2];
-        vUpArray[0] = transform.InverseTransformPoint(new Vector2(rend.bounds.min.x, rend.bounds.min.y));
-        vUpArray[1] = transform.InverseTransformPoint(new Vector2(rend.bounds.min.x, rend.bounds.max.y));
-        vLeft.points = vUpArray;
+        edgePoints = new Vector2[2];
+        edgePoints[0] = transform.InverseTransformPoint(new Vector2(rend.bounds.min.x, rend.bounds.min.y));
+        edgePoints[1] = transform.InverseTransformPoint(new Vector2(rend.bounds.min.x, rend.bounds.max.y));
+        vLeft.points = edgePoints;
 
         vRight = gameObject.AddComponent<EdgeCollider2D>();//createe each collider with preset
-        vUpArray = new Vector2[2];
-        vUpArray[0] = transform.InverseTransformPoint(new Vector2(rend.bounds.max.x, rend.bounds.min.y));
-        vUpArray[1] = transform.InverseTransformPoint(new Vector2(rend.bounds.max.x, rend.bounds.max.y));
-        vRight.points = vUpArray;
+        edgePoints = new Vector2[2];
+        edgePoints[0] = transform.InverseTransformPoint(new Vector2(rend.bounds.max.x, rend.bounds.min.y));
+        edgePoints[1] = transform.InverseTransformPoint(new Vector2(rend.bounds.max.x, rend.bounds.max.y));
+        vRight.points = edgePoints;
     }
     /// <summary>
     /// Gets sprite bounds.
