@@ -61,11 +61,11 @@ public class TouchManager : MonoBehaviour
         if (isDrag && isDebug)
         {
             Vector3 startPos = Camera.main.ScreenToWorldPoint(startDragPos);
-            Vector3 mousePosScreen = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            Vector3 mousePos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 
             startPos = new Vector3(startPos.x, startPos.y, 0);
-            mousePosScreen = new Vector3(mousePosScreen.x, mousePosScreen.y, 0);
-            Debug.DrawLine(startPos, mousePosScreen, Color.yellow);
+            mousePos = new Vector3(mousePos.x, mousePos.y, 0);
+            Debug.DrawLine(startPos, mousePos, Color.yellow);
             Debug.DrawRay(startPos, GetDelta().normalized, Color.red);
         }
 
