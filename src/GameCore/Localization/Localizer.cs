@@ -144,9 +144,7 @@ namespace GameCore.Localization
             // A null asset gives an empty table.
             if (asset == null) return 0;
 
-            string copiedText = asset.text;
-
-            string[] strings = copiedText.Split('\n');
+            string[] strings = asset.text.Split('\n');
 
             if (strings.Length < 1) return 0;
 
