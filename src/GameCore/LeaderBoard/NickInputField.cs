@@ -42,9 +42,9 @@ namespace GameCore.LeaderBoard
 			tooLongVal = false;
 			value = inpField.text;
 		}
-		char Validate(string value, int index, char ch)
+		char Validate(string text, int index, char ch)
 		{
-			if (value.Length >= maxChars) {
+			if (text.Length >= maxChars) {
 				inpField.textComponent.gameObject.SetActive(false);
 				if (lblCaution)
 					lblCaution.gameObject.SetActive(true);
