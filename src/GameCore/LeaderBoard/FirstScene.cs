@@ -31,11 +31,11 @@ namespace GameCore.LeaderBoard
 			LeaderBoard.instance.SearchOtherPlayers(15, OnFoundNewPlayer, new Vector2(0.3f, 1));
 		}
 
-		void OnFoundNewPlayer(int c, string name, int level)
+		void OnFoundNewPlayer(int count, string name, int level)
 		{
-			Debug.Log("Found " + c + "/16");
-			lblSearching.text = "Waiting for other players... \t\t" + c + "/16";
-			if (c >= 15) {
+			Debug.Log("Found " + count + "/16");
+			lblSearching.text = "Waiting for other players... \t\t" + count + "/16";
+			if (count >= 15) {
 				ao.allowSceneActivation = true;
 				lblSearching.text = "Starting";
 			}
