@@ -290,18 +290,18 @@ namespace GameCore.LeaderBoard
 				ReportScore(myName, count, null, true);
 		}
 
-		public void ReportScore(string name, int p, Action<bool> onReport, bool isSet = false)
+		public void ReportScore(string name, int score, Action<bool> onReport, bool isSet = false)
 		{
             if(debugLog)
-			    Debug.Log("Report " + p + " score for " + name);
-			StartCoroutine(ReportScoreCoroutine(name, p, onReport, isSet));
+			    Debug.Log("Report " + score + " score for " + name);
+			StartCoroutine(ReportScoreCoroutine(name, score, onReport, isSet));
 		}
 
-		IEnumerator ReportScoreCoroutine(string name, int p, Action<bool> onReport, bool isSet = false)
+		IEnumerator ReportScoreCoroutine(string name, int score, Action<bool> onReport, bool isSet = false)
 		{
 			string[,] args = new string[,]{
 				{"name", name},
-				{"count", p.ToString()}
+				{"count", score.ToString()}
 			};
 			string url = GetURL(isSet ? "set_score" : "add_score", args);
 			WWW www = new WWW(url);
