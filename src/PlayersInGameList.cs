@@ -14,11 +14,11 @@ public class PlayersInGameList : MonoBehaviour
         instance = this;
         DontDestroyOnLoad(gameObject);
 
-        PlayersInGameList[] ch = FindObjectsOfType<PlayersInGameList>();
-        if (ch.Length > 1){
-            for(int i = ch.Length-1; i>=0; i--){
-                if (ch[i] != this){
-                    Destroy(ch[i].gameObject);
+        PlayersInGameList[] copies = FindObjectsOfType<PlayersInGameList>();
+        if (copies.Length > 1){
+            for(int i = copies.Length-1; i>=0; i--){
+                if (copies[i] != this){
+                    Destroy(copies[i].gameObject);
                 }
             }
         }
