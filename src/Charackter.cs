@@ -683,7 +683,7 @@ public class Charackter : MonoBehaviour
             needAngle += angle;
         // Each accepted turn flips between horizontal and vertical, matching the 90-degree steps
         // used by callers.
-        currentMoveDir = (MoveDirection)((int)currentMoveDir == 0 ? 1 : 0);
+        currentMoveDir = currentMoveDir == MoveDirection.horizontal ? MoveDirection.vertical : MoveDirection.horizontal;
         isRotate = true;
     }
     public bool IsCanShoot
