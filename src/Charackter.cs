@@ -889,11 +889,11 @@ public class Charackter : MonoBehaviour
 
         if (MapGenerator.Instance != null)
         {
-            bool cuurentPosIsOutOfMap;
-            currentPosInMap = MapGenerator.Instance.WorldToMapPos(transform.position, true, out cuurentPosIsOutOfMap);
+            bool currentPosIsOutOfMap;
+            currentPosInMap = MapGenerator.Instance.WorldToMapPos(transform.position, true, out currentPosIsOutOfMap);
             if (lastPos != currentPosInMap)
             {
-                PosChanged(currentPosInMap, cuurentPosIsOutOfMap);
+                PosChanged(currentPosInMap, currentPosIsOutOfMap);
             }
             // Pulls the fighter toward the road centre line for its current move direction, so it
             // keeps to the lane after drift or a turn.
@@ -970,9 +970,9 @@ public class Charackter : MonoBehaviour
     {
         if (force)
             lastPos = Vector2Int.one * -1;
-        bool cuurentPosIsOutOfMap;
-        currentPosInMap = MapGenerator.Instance.WorldToMapPos(transform.position, true, out cuurentPosIsOutOfMap);
-        PosChanged(currentPosInMap, cuurentPosIsOutOfMap);
+        bool currentPosIsOutOfMap;
+        currentPosInMap = MapGenerator.Instance.WorldToMapPos(transform.position, true, out currentPosIsOutOfMap);
+        PosChanged(currentPosInMap, currentPosIsOutOfMap);
     }
     public bool IsReadyToTargeted
     {
