@@ -227,7 +227,7 @@ public class HoseController : MonoBehaviour
                 for (i = 0; i < pointsCount; i++)//точки между выстрелом и концом шланга
                 {
                     // t runs from 0 at the first interior point to 1 at the last.
-                    float t = (float)i / (float)(pointsCount - 1);//фактор между
+                    float t = (float)i / (pointsCount - 1);//фактор между
                     Vector3 pos = Vector3.Lerp(hoseStart.position + hoseStart.up * pointDistanse, hoseEnd.GetChild(0).position - hoseEnd.up * pointDistanse, t);//точки на линии шланга
 
                     if (i > 0 && i < rend.positionCount - 1)
