@@ -1102,8 +1102,8 @@ public class Charackter : MonoBehaviour
         targetPos = newTargetPos;
         if (newTarget == target && path.Count > 0)
         {
-            List<Vector2Int> pathPoints = MapGenerator.Instance.FindNeighbors(path[path.Count - 1]);
-            if (pathPoints.Contains(newTargetPos))
+            List<Vector2Int> pathEndNeighbors = MapGenerator.Instance.FindNeighbors(path[path.Count - 1]);
+            if (pathEndNeighbors.Contains(newTargetPos))
             {
                 path.Add(newTargetPos);
                 return;

@@ -93,10 +93,10 @@ public class EnergoFieldScript : MonoBehaviour
             // Stops shrinking once one player or none remains, leaving the size where it is.
             if (GameManager.Instance.PlayersCount <= 1)
                 break;
-            float normilizedTime = timer / time;
+            float normalizedTime = timer / time;
             // Shrinks linearly to a diameter of 1, never to zero; e.g. start 100 at half time
             // gives 50.5.
-            size = Mathf.Lerp(startSize, 1, normilizedTime);
+            size = Mathf.Lerp(startSize, 1, normalizedTime);
             Debug.DrawLine(transform.position, transform.position + Vector3.right * size/2, Color.magenta);
             UpdateSize();
             timer += Time.deltaTime;

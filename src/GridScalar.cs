@@ -12,12 +12,12 @@ public class GridScalar : MonoBehaviour
     public Vector2 minSpacing;
 
     private RectOffset gridPadding;
-    private RectTransform parent;
+    private RectTransform rectTransform;
 
     private void Awake()
     {
-        // parent is this object's own RectTransform; without one Adapt does nothing.
-        parent = transform as RectTransform;
+        // Without a RectTransform of its own Adapt does nothing.
+        rectTransform = transform as RectTransform;
         grid = GetComponent<GridLayoutGroup>();
         Adapt();
     }
@@ -45,17 +45,17 @@ public class GridScalar : MonoBehaviour
 
     public void Adapt()
     {
-        if(parent == null)
+        if(rectTransform == null)
         {
             return;
         }
 
-        Vector2 parentSize = new Vector2(parent.rect.width, parent.rect.height);
+        Vector2 rectSize = new Vector2(rectTransform.rect.width, rectTransform.rect.height);
         grid.spacing = minSpacing;
 
         // constraintCount divides both axes. Example: width 1000, count 4, minSpacing.x 10 gives
         // (1000 - 30)/4 = 242.5.
-        Vector2 size = new Vector2((parentSize.x - minSpacing.x * (grid.constraintCount - 1)) / grid.constraintCount, (parentSize.y - minSpacing.y * (grid.constraintCount - 1)) / grid.constraintCount);
+        Vector2 size = new Vector2((rectSize.x - minSpacing.x * (grid.constraintCount - 1)) / grid.constraintCount, (rectSize.y - minSpacing.y * (grid.constraintCount - 1)) / grid.constraintCount);
 
         if (isSquare)
         {
@@ -64,7 +64,7 @@ public class GridScalar : MonoBehaviour
         }
 
         // Spacing is then spread out of the leftover space: (1000 - 4*242.5) / 4 = 7.5.
-        grid.spacing = new Vector2((parentSize.x - size.x * grid.constraintCount) / grid.constraintCount, (parentSize.y - size.y * grid.constraintCount) / grid.constraintCount);
+        grid.spacing = new Vector2((rectSize.x - size.x * grid.constraintCount) / grid.constraintCount, (rectSize.y - size.y * grid.constraintCount) / grid.constraintCount);
 
         grid.cellSize = size;
     }

@@ -126,7 +126,6 @@ public class HoseController : MonoBehaviour
         GameManager.Instance.PlaySound(startBlowingSound, combatant);
         GameManager.Instance.PlaySound(startBlowingSound, character);
 
-
         // Pulls the end's rotation toward the muzzle direction, closing only the part past 45
         // degrees. For example, at 90 degrees t is 0.5, which leaves about 45 degrees.
         float angle = Vector3.Angle(-hoseEnd.up, (muzzle.transform.position - hoseEnd.transform.position).normalized);

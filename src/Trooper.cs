@@ -103,10 +103,10 @@ public class Trooper : MonoBehaviour {
         // The last frame can overshoot fallTime, giving normalized time slightly above 1.
         while (timer < fallTime) {
             timer += Time.deltaTime;
-            var normilizedTime = timer / fallTime;
-            transform.localScale = scale * curve.Evaluate(normilizedTime);
-            transform.position = Vector3.Lerp(jumpStartPos, targetPos, normilizedTime);
-            transform.rotation = Quaternion.Lerp(rotation, targetRotation, normilizedTime);
+            var normalizedTime = timer / fallTime;
+            transform.localScale = scale * curve.Evaluate(normalizedTime);
+            transform.position = Vector3.Lerp(jumpStartPos, targetPos, normalizedTime);
+            transform.rotation = Quaternion.Lerp(rotation, targetRotation, normalizedTime);
             yield return null;
         }
         if (finishAction != null)
