@@ -366,7 +366,7 @@ public class MapGenerator : MonoBehaviour
 		// in range.
 		while (true)
 		{
-			bool removedSomething = true;
+			bool nothingRemoved = true;
 			for (int i = 0; i < keyPoints.Count; i++)
 			{
 				if (keyPoints[i].x < (mapSize - 1) && keyPoints[i].y < (mapSize - 1))
@@ -377,10 +377,10 @@ public class MapGenerator : MonoBehaviour
 					}
 				}
 				keyPoints.RemoveAt(i);
-				removedSomething = false;
+				nothingRemoved = false;
 				break;
 			}
-			if (removedSomething)
+			if (nothingRemoved)
 				break;
 		}
 		List<Vector2Int> usedPoints = new List<Vector2Int>();
