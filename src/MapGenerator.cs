@@ -1343,24 +1343,24 @@ public class MapGenerator : MonoBehaviour
 	public IEnumerator FindPathCoruetine(Vector2Int startPoint, Vector2Int endPoint, Vector2Int lastPos, InvokeFunc invokeFunc = null)
 	{
 		List<Vector2Int> passedPoints = new List<Vector2Int>();
-		List<Vector2Int> clothestPath = new List<Vector2Int>();
+		List<Vector2Int> closestPath = new List<Vector2Int>();
 		count = 0;
 		// lastPos is marked as passed before the search so the first step never goes straight back
-		// the way the caller came. clothestPath then starts with lastPos too.
+		// the way the caller came. closestPath then starts with lastPos too.
 		passedPoints.Add(lastPos);
-		yield return StartCoroutine(FindPathRecursive(startPoint, endPoint, passedPoints, clothestPath, startPoint));
+		yield return StartCoroutine(FindPathRecursive(startPoint, endPoint, passedPoints, closestPath, startPoint));
 		if (invokeFunc != null)
 		{
-			invokeFunc(clothestPath);
+			invokeFunc(closestPath);
 		}
 	}
 
-	IEnumerator FindPathRecursive(Vector2Int curPoint, Vector2Int target, List<Vector2Int> passedPoints, List<Vector2Int> clothestPath, Vector2Int from)
+	IEnumerator FindPathRecursive(Vector2Int curPoint, Vector2Int target, List<Vector2Int> passedPoints, List<Vector2Int> closestPath, Vector2Int from)
 	{
 		//метод противостоящий бесконечным циклам
-		if (clothestPath.Count > 0)
+		if (closestPath.Count > 0)
 		{
-			if (passedPoints.Count > clothestPath.Count)
+			if (passedPoints.Count > closestPath.Count)
 			{
 				yield break;
 			}
@@ -1384,7 +1384,7 @@ public class MapGenerator : MonoBehaviour
 				{
 					// Each nested step is its own coroutine that finishes within the frame.
 					// Recursion depth grows with path length.
-					yield return StartCoroutine(FindPathRecursive(checkPoints[i], target, passedPoints, clothestPath, curPoint));
+					yield return StartCoroutine(FindPathRecursive(checkPoints[i], target, passedPoints, closestPath, curPoint));
 				}
 			}
 		}
@@ -1392,10 +1392,10 @@ public class MapGenerator : MonoBehaviour
 		{
 			// A shorter (or first) complete path replaces the best one. The list is copied because
 			// passedPoints keeps changing.
-			if (passedPoints.Count < clothestPath.Count || clothestPath.Count == 0)
+			if (passedPoints.Count < closestPath.Count || closestPath.Count == 0)
 			{
-				clothestPath.Clear();
-				clothestPath.AddRange(passedPoints);
+				closestPath.Clear();
+				closestPath.AddRange(passedPoints);
 			}
 		}
 
