@@ -1205,10 +1205,10 @@ public class MapGenerator : MonoBehaviour
 	}
 
 	/// <summary>
-	/// onlyAlighn limits the result to the 4 straight neighbours. Otherwise diagonals are added, up
+	/// onlyAlign limits the result to the 4 straight neighbours. Otherwise diagonals are added, up
 	/// to 8. state picks road (true) or empty cells.
 	/// </summary>
-	public List<Vector2Int> FindNeighbors(Vector2Int pos, bool onlyAlighn = false, bool state = true)
+	public List<Vector2Int> FindNeighbors(Vector2Int pos, bool onlyAlign = false, bool state = true)
 	{
 		List<Vector2Int> neighboursList = new List<Vector2Int>();
 		if (pos.x + 1 < mapSize)
@@ -1239,7 +1239,7 @@ public class MapGenerator : MonoBehaviour
 				neighboursList.Add(new Vector2Int(pos.x, pos.y - 1));
 			}
 		}
-		if (!onlyAlighn)
+		if (!onlyAlign)
 		{
 			if (pos.x - 1 >= 0 && pos.y - 1 >= 0)
 			{
