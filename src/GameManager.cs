@@ -598,17 +598,17 @@ public class GameManager : MonoBehaviour
 
         for (int a = 0; a < finalPanels.Length; a++)
         {
-            playerUIPanel finalPanel = finalPanels[a];
+            playerUIPanel row = finalPanels[a];
 
-            finalPanel.place.text = (a + 1).ToString();
-            finalPanel.playerName.text = "-";
-            finalPanel.killedCountText.text = "-";
-            finalPanel.levelText.text = "-";
+            row.place.text = (a + 1).ToString();
+            row.playerName.text = "-";
+            row.killedCountText.text = "-";
+            row.levelText.text = "-";
             // awardsForPlace must have at least as many entries as there are standings rows, or
             // this throws.
-            finalPanel.expForPlaceText.text = awardsForPlace[a].exp.ToString();
-            finalPanel.rank.color = Color.black;
-            finalPanel.rank.enabled = false;
+            row.expForPlaceText.text = awardsForPlace[a].exp.ToString();
+            row.rank.color = Color.black;
+            row.rank.enabled = false;
         }
 
         if (playerController != null)
