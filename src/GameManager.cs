@@ -667,8 +667,7 @@ public class GameManager : MonoBehaviour
             return;
         }
 
-        int count = PlayerPrefs.GetInt("KillsCount", 0);
-        PlayerPrefs.SetInt("KillsCount", count + 1);
+        PlayerPrefs.SetInt("KillsCount", PlayerPrefs.GetInt("KillsCount", 0) + 1);
     }
 
     public void StartGame(bool flash = false)
@@ -687,8 +686,7 @@ public class GameManager : MonoBehaviour
 
         PlayerPrefs.SetInt("PlayCountForSession", PlayerPrefs.GetInt("PlayCountForSession", 0) + 1);
 
-        int count = PlayerPrefs.GetInt("PlayCount", 0);
-        PlayerPrefs.SetInt("PlayCount", count + 1);
+        PlayerPrefs.SetInt("PlayCount", PlayerPrefs.GetInt("PlayCount", 0) + 1);
 
         if (AnalyticManager.instance != null)
         {
