@@ -1041,10 +1041,10 @@ public class MapGenerator : MonoBehaviour
 				}
 			}
 			// With no road cells, checkpoint stays (-1,-1) and the index into map throws.
-			List<Vector2Int> countMapReverted = SelectPixels(checkpoint);
-			Debug.Log("Selected pixels " + countMapReverted.Count);
+			List<Vector2Int> selectedPixels = SelectPixels(checkpoint);
+			Debug.Log("Selected pixels " + selectedPixels.Count);
 			bool changed = false;
-			if (countMapReverted.Count < countMap)
+			if (selectedPixels.Count < countMap)
 			{
 				changed = true;
 				for (int x = 0; x < mapSize; x++)
@@ -1053,8 +1053,8 @@ public class MapGenerator : MonoBehaviour
 					{
 						if (map[x, y])
 						{
-							if ((countMapReverted.Count < countMap / 2 && countMapReverted.Contains(new Vector2Int(x, y))) ||
-							(countMapReverted.Count >= countMap / 2 && !countMapReverted.Contains(new Vector2Int(x, y))))
+							if ((selectedPixels.Count < countMap / 2 && selectedPixels.Contains(new Vector2Int(x, y))) ||
+							(selectedPixels.Count >= countMap / 2 && !selectedPixels.Contains(new Vector2Int(x, y))))
 							{
 								map[x, y] = false;
 							}
