@@ -366,7 +366,7 @@ public class MapGenerator : MonoBehaviour
 		// in range.
 		while (true)
 		{
-			bool removedSomething = true;
+			bool nothingRemoved = true;
 			for (int i = 0; i < keyPoints.Count; i++)
 			{
 				if (keyPoints[i].x < (mapSize - 1) && keyPoints[i].y < (mapSize - 1))
@@ -377,10 +377,10 @@ public class MapGenerator : MonoBehaviour
 					}
 				}
 				keyPoints.RemoveAt(i);
-				removedSomething = false;
+				nothingRemoved = false;
 				break;
 			}
-			if (removedSomething)
+			if (nothingRemoved)
 				break;
 		}
 		List<Vector2Int> usedPoints = new List<Vector2Int>();
@@ -1041,10 +1041,10 @@ public class MapGenerator : MonoBehaviour
 				}
 			}
 			// With no road cells, checkpoint stays (-1,-1) and the index into map throws.
-			List<Vector2Int> countMapReverted = SelectPixels(checkpoint);
-			Debug.Log("Selected pixels " + countMapReverted.Count);
+			List<Vector2Int> selectedPixels = SelectPixels(checkpoint);
+			Debug.Log("Selected pixels " + selectedPixels.Count);
 			bool changed = false;
-			if (countMapReverted.Count < countMap)
+			if (selectedPixels.Count < countMap)
 			{
 				changed = true;
 				for (int x = 0; x < mapSize; x++)
@@ -1053,8 +1053,8 @@ public class MapGenerator : MonoBehaviour
 					{
 						if (map[x, y])
 						{
-							if ((countMapReverted.Count < countMap / 2 && countMapReverted.Contains(new Vector2Int(x, y))) ||
-							(countMapReverted.Count >= countMap / 2 && !countMapReverted.Contains(new Vector2Int(x, y))))
+							if ((selectedPixels.Count < countMap / 2 && selectedPixels.Contains(new Vector2Int(x, y))) ||
+							(selectedPixels.Count >= countMap / 2 && !selectedPixels.Contains(new Vector2Int(x, y))))
 							{
 								map[x, y] = false;
 							}
@@ -1205,10 +1205,10 @@ public class MapGenerator : MonoBehaviour
 	}
 
 	/// <summary>
-	/// onlyAlighn limits the result to the 4 straight neighbours. Otherwise diagonals are added, up
+	/// onlyAlign limits the result to the 4 straight neighbours. Otherwise diagonals are added, up
 	/// to 8. state picks road (true) or empty cells.
 	/// </summary>
-	public List<Vector2Int> FindNeighbors(Vector2Int pos, bool onlyAlighn = false, bool state = true)
+	public List<Vector2Int> FindNeighbors(Vector2Int pos, bool onlyAlign = false, bool state = true)
 	{
 		List<Vector2Int> neighboursList = new List<Vector2Int>();
 		if (pos.x + 1 < mapSize)
@@ -1239,7 +1239,7 @@ public class MapGenerator : MonoBehaviour
 				neighboursList.Add(new Vector2Int(pos.x, pos.y - 1));
 			}
 		}
-		if (!onlyAlighn)
+		if (!onlyAlign)
 		{
 			if (pos.x - 1 >= 0 && pos.y - 1 >= 0)
 			{
@@ -1343,24 +1343,24 @@ public class MapGenerator : MonoBehaviour
 	public IEnumerator FindPathCoruetine(Vector2Int startPoint, Vector2Int endPoint, Vector2Int lastPos, InvokeFunc invokeFunc = null)
 	{
 		List<Vector2Int> passedPoints = new List<Vector2Int>();
-		List<Vector2Int> clothestPath = new List<Vector2Int>();
+		List<Vector2Int> closestPath = new List<Vector2Int>();
 		count = 0;
 		// lastPos is marked as passed before the search so the first step never goes straight back
-		// the way the caller came. clothestPath then starts with lastPos too.
+		// the way the caller came. closestPath then starts with lastPos too.
 		passedPoints.Add(lastPos);
-		yield return StartCoroutine(FindPathRecursive(startPoint, endPoint, passedPoints, clothestPath, startPoint));
+		yield return StartCoroutine(FindPathRecursive(startPoint, endPoint, passedPoints, closestPath, startPoint));
 		if (invokeFunc != null)
 		{
-			invokeFunc(clothestPath);
+			invokeFunc(closestPath);
 		}
 	}
 
-	IEnumerator FindPathRecursive(Vector2Int curPoint, Vector2Int target, List<Vector2Int> passedPoints, List<Vector2Int> clothestPath, Vector2Int from)
+	IEnumerator FindPathRecursive(Vector2Int curPoint, Vector2Int target, List<Vector2Int> passedPoints, List<Vector2Int> closestPath, Vector2Int from)
 	{
 		//метод противостоящий бесконечным циклам
-		if (clothestPath.Count > 0)
+		if (closestPath.Count > 0)
 		{
-			if (passedPoints.Count > clothestPath.Count)
+			if (passedPoints.Count > closestPath.Count)
 			{
 				yield break;
 			}
@@ -1384,7 +1384,7 @@ public class MapGenerator : MonoBehaviour
 				{
 					// Each nested step is its own coroutine that finishes within the frame.
 					// Recursion depth grows with path length.
-					yield return StartCoroutine(FindPathRecursive(checkPoints[i], target, passedPoints, clothestPath, curPoint));
+					yield return StartCoroutine(FindPathRecursive(checkPoints[i], target, passedPoints, closestPath, curPoint));
 				}
 			}
 		}
@@ -1392,10 +1392,10 @@ public class MapGenerator : MonoBehaviour
 		{
 			// A shorter (or first) complete path replaces the best one. The list is copied because
 			// passedPoints keeps changing.
-			if (passedPoints.Count < clothestPath.Count || clothestPath.Count == 0)
+			if (passedPoints.Count < closestPath.Count || closestPath.Count == 0)
 			{
-				clothestPath.Clear();
-				clothestPath.AddRange(passedPoints);
+				closestPath.Clear();
+				closestPath.AddRange(passedPoints);
 			}
 		}
 
