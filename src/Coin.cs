@@ -24,7 +24,7 @@ public class Coin : MonoBehaviour
 
     public Action onDeathEvent;
 
-    private float normilizedTime;
+    private float normalizedTime;
 
     private void Awake()
     {
@@ -66,11 +66,11 @@ public class Coin : MonoBehaviour
         if (lifeTimer < lifeTime)
         {
             lifeTimer += Time.deltaTime*speed;
-            normilizedTime = Mathf.Clamp01(lifeTimer/lifeTime);
+            normalizedTime = Mathf.Clamp01(lifeTimer/lifeTime);
             // The straight line starts at creationTarget while it exists. The offset is
             // perpendicular to the start-to-target direction in the XY plane, scaled by moveCurve.
-            transform.position = Vector3.Lerp(creationTarget == null ? startPos : creationTarget.transform.position, target.position, normilizedTime) + Vector3.Cross((target.position - startPos).normalized, Vector3.forward) * moveCurve.Evaluate(normilizedTime) * curvePower;
-            im.color = new Color(im.color.r, im.color.g, im.color.b, colorCurve.Evaluate(normilizedTime));
+            transform.position = Vector3.Lerp(creationTarget == null ? startPos : creationTarget.transform.position, target.position, normalizedTime) + Vector3.Cross((target.position - startPos).normalized, Vector3.forward) * moveCurve.Evaluate(normalizedTime) * curvePower;
+            im.color = new Color(im.color.r, im.color.g, im.color.b, colorCurve.Evaluate(normalizedTime));
         }
         else
         {
