@@ -242,9 +242,9 @@ public class Charackter : MonoBehaviour
     /// Only the script is kept; child objects of the booster copy are destroyed so none of its
     /// visuals show on the fighter.
     /// </summary>
-    public void AddBooster(BonusScript obj)
+    public void AddBooster(BonusScript bonus)
     {
-        BonusScript booster = Instantiate(obj, transform).GetComponent<BonusScript>();
+        BonusScript booster = Instantiate(bonus, transform);
         for (int i = booster.transform.childCount - 1; i >= 0; i--)
         {
             Destroy(booster.transform.GetChild(i).gameObject);

@@ -576,7 +576,7 @@ public class GameManager : MonoBehaviour
 
         for (int a = 0; a < bonusesPrefabs.Count; a++)
         {
-            BonusScript bonus = Instantiate(bonusesPrefabs[a], bonusUIContainer).GetComponent<BonusScript>();
+            BonusScript bonus = Instantiate(bonusesPrefabs[a], bonusUIContainer);
             bonus.gameObject.SetActive(false);
             bonuses.Add(bonus);
         }

@@ -39,25 +39,25 @@ public class ShopBoostersScript : MonoBehaviour
         });
         for (int a = 0; a < bonuses.Count; a++)
         {
-            UIBonusPanel obj = Instantiate(bonusPanel, bonusesContainer).GetComponent<UIBonusPanel>();
-            obj.nameText.text = Localizer.instance.GetText(bonuses[a].bonusName);
-            obj.descText.text = Localizer.instance.GetText(bonuses[a].desc);
-            obj.costText.text = bonuses[a].cost.ToString();
+            UIBonusPanel panel = Instantiate(bonusPanel, bonusesContainer);
+            panel.nameText.text = Localizer.instance.GetText(bonuses[a].bonusName);
+            panel.descText.text = Localizer.instance.GetText(bonuses[a].desc);
+            panel.costText.text = bonuses[a].cost.ToString();
             // The icon's placeholder child is swapped for a copy of the booster prefab.
-            Destroy(obj.bonusIcon.GetChild(0).gameObject);
-            obj.bonus = Instantiate(bonuses[a], obj.bonusIcon).GetComponent<BonusScript>();
-            obj.bonus.gameObject.SetActive(true);
+            Destroy(panel.bonusIcon.GetChild(0).gameObject);
+            panel.bonus = Instantiate(bonuses[a], panel.bonusIcon);
+            panel.bonus.gameObject.SetActive(true);
 
             // Owned counts are read from PlayerPrefs under the booster's name, the same key Awake
             // in MenuScript sets.
-            obj.countText.text = PlayerPrefs.GetInt(obj.bonus.bonusName, 0).ToString();
-            obj.buyButton.onClick.AddListener(() =>
+            panel.countText.text = PlayerPrefs.GetInt(panel.bonus.bonusName, 0).ToString();
+            panel.buyButton.onClick.AddListener(() =>
             {
-                BuyBonus(obj);
+                BuyBonus(panel);
             });
-            uiPanels.Add(obj);
+            uiPanels.Add(panel);
             // Panels start hidden and are then shown one by one.
-            obj.gameObject.SetActive(false);
+            panel.gameObject.SetActive(false);
         }
 
         StartCoroutine(ActivateWithDelayCoruetine());

@@ -47,7 +47,7 @@ public class StartGameManager : MonoBehaviour {
             if (panel.bonusIcon.childCount > 0) {
                 Destroy(panel.bonusIcon.GetChild(0).gameObject);
             }
-            panel.bonus = Instantiate(bonuses[i], panel.bonusIcon).GetComponent<BonusScript>();
+            panel.bonus = Instantiate(bonuses[i], panel.bonusIcon);
             panel.bonus.gameObject.SetActive(true);
             // The count is captured when the screen opens; the click handler below uses that
             // snapshot.
