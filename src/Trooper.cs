@@ -29,7 +29,6 @@ public class Trooper : MonoBehaviour {
 
     void Awake() {
         parashootAnimator.gameObject.SetActive(false);
-        parashootAnimator.gameObject.SetActive(false);
         charackter = GetComponent<Charackter>();
     }
 
